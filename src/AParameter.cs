@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 public class AParameter {
     public enum Type {
+        NONE = 0,
         INPARAMETER = 1,
         OUTPARAMETER = 2,
         RESULTPARAMETER = 4

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UIComponents;
 using UnityEngine.UI.Extensions;
 using LorreNix.MathFunctions;
 using Random = UnityEngine.Random;

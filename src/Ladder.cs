@@ -8,7 +8,6 @@
 using System.Runtime.InteropServices.WindowsRuntime;
 using UnityEngine;
 using UnityEngine.UI;
-using UIComponents;
 
 /// <summary>
 /// Knows how to create a ladder (with bars)

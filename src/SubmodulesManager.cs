@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ActionListSystem;
 
 public class SubmodulesManager
 {

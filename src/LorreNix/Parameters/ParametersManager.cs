@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml.Serialization;
-using Ookii.Dialogs;
 using System.Windows.Forms;
 using UnityEngine.UI;
 

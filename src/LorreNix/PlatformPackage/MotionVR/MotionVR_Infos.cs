@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
-using SolviraCrossSolution.Manager.Data;
 using LorreNix.PlatformPackage.StaticVR;
 
 namespace LorreNix.PlatformPackage.MotionVR

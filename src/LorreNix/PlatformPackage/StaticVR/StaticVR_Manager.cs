@@ -402,7 +402,7 @@ namespace LorreNix.PlatformPackage.StaticVR
                 {
                     try
                     {
-                        if (MotionVR.MotionVR_Manager.instance != null && MotionVR.MotionVR_Manager.GetUserSettings() != null && MotionVR.MotionVR_Manager.GetUserSettings().platformType != MotionVR.StaticVR_MDManager.PlatformType.None && "\\\\.\\COM" + MotionVR.MotionVR_Manager.GetUserSettings().COMIndex == portNames[i])
+                        if (MotionVR.MotionVR_Manager.instance != null && MotionVR.MotionVR_Manager.GetUserSettings() != null && MotionVR.MotionVR_Manager.GetUserSettings().platformType != MotionVR.PlatformType.None && "\\\\.\\COM" + MotionVR.MotionVR_Manager.GetUserSettings().COMIndex == portNames[i])
                         {
                             ports[i] = null;
                             if (Verbose) Debug.Log($"[StaticVR/Thread] Can't open port {portNames[i]} : MotionVR depends of it.");

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
-using LorreNix.PlatformPackage.PlatformComponent;
 using LorreNix.PlatformPackage.Recorder;
 using LorreNix.PlatformPackage.StaticVR;
 using LorreNix.PlatformPackage.MotionVR;

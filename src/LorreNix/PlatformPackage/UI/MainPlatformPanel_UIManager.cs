@@ -3,10 +3,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.SceneManagement;
 using System.Collections;
-using LorreNix.PlatformPackage.Input;
 using LorreNix.PlatformPackage.StaticVR;
 using LorreNix.PlatformPackage.MotionVR;
 

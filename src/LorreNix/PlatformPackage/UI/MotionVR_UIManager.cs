@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using LorreNix.PlatformPackage.MotionVR;
-using LorreNix.UI;
 
 namespace LorreNix.PlatformPackage.UI
 {
@@ -184,7 +183,7 @@ namespace LorreNix.PlatformPackage.UI
                 presetButtons[1].interactable = !isRunning && (MotionVR_Manager.instance.isParked || MotionVR_Manager.instance.isCentered);
                 presetButtons[2].interactable = !isRunning && !MotionVR_Manager.instance.isCentered;
             }
-            if (MotionVR_Manager.GetUserSettings().platformType != MotionVR_PlatformType.Simulator)
+            if (MotionVR_Manager.GetUserSettings().platformType != PlatformType.Simulator)
             {
                 PopUpInitialization.SetActive(MotionVR_Manager.GetCurrentSystem().isPlatformInitialized && MotionVR_Manager.GetCurrentSystem().isPlatformInitializing);
             }
