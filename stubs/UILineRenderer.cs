@@ -13,7 +13,11 @@ namespace UnityEngine.UI.Extensions
         public Vector2[] Points
         {
             get { return m_points; }
-            set { m_points = value; }
+            set
+            {
+                m_points = value;
+                SetVerticesDirty();
+            }
         }
     }
 }

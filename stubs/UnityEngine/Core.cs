@@ -76,6 +76,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(so);
             so.name = "";
             Engine.assets.Add(so);
             Engine.Call(so, "Awake");
@@ -135,6 +136,7 @@ namespace UnityEngine
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type needed in r.types) if (GetComponent(needed) == null) AddComponent(needed);
             var c = (Component)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(c);
             c.gameObject = this;
             c.name = name;
             components.Add(c);

@@ -306,6 +306,31 @@ namespace UnityEngine
 
         static readonly Assembly engineAssembly = typeof(Engine).Assembly;
 
+        /// <summary>As Unity's serializer does for a new component or asset: serialized fields of
+        /// the project's types left null get an empty string, list, array or serializable object.</summary>
+        internal static void InitSerialized(object target, int depth = 0)
+        {
+            if (depth > 6) return;
+            for (Type t = target.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.GetValue(target) != null) continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                        && ft.IsDefined(typeof(SerializableAttribute), false) && !ft.IsGenericTypeDefinition
+                        && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        value = Activator.CreateInstance(ft, true);
+                        if (ft.Assembly != engineAssembly) InitSerialized(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(target, value);
+                }
+        }
+
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
