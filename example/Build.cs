@@ -17,6 +17,17 @@ namespace Example
 
         public static T Add<T>(string name, Transform parent = null) where T : Component => Obj(name, parent).AddComponent<T>();
 
+        /// <summary>Sets a serialized field by name (private [SerializeField] ones too), as a scene file's value does.</summary>
+        public static T SetField<T>(T target, string field, object value)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return target; }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
         public static Text Label(string name, Transform parent, string text = "")
         {
             Text label = Add<Text>(name, parent);

@@ -22,11 +22,11 @@ public class StartButtonBlocker : MonoBehaviour {
             SubText.text = "Please wait...";
         }
 
-        content.SetActive(MotionVR_Manager.GetCurrentSystem().isPlatformConnected);
+        content.SetActive(MotionVR_Manager.IsCurrentSystemValid() && MotionVR_Manager.GetCurrentSystem().isPlatformConnected);
     }
 
     private void Update() {
-        content.SetActive(MotionVR_Manager.GetCurrentSystem().isPlatformConnected &&
+        content.SetActive(MotionVR_Manager.IsCurrentSystemValid() && MotionVR_Manager.GetCurrentSystem().isPlatformConnected &&
             !MotionVR_Manager.GetCurrentSystem().isPlatformInitialized);
     }
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public int targetDisplay { get; set; }
         public float fieldOfView { get; set; } = 60f;
     }
@@ -94,14 +94,25 @@ namespace UnityEngine
     }
 
     /// <summary>The animator plays named states; a state's behaviours (given by the scene) get
-    /// OnStateEnter when it is played.</summary>
+    /// OnStateEnter when it is played. It enters its default state on its first update, and a
+    /// state with a transition moves on to the next state after its exit time (seconds).</summary>
     public class Animator : Behaviour
     {
         public readonly Dictionary<string, List<StateMachineBehaviour>> stateBehaviours = new Dictionary<string, List<StateMachineBehaviour>>();
+        public readonly Dictionary<string, KeyValuePair<string, float>> transitions = new Dictionary<string, KeyValuePair<string, float>>();
+        public string defaultState { get; set; }
         public string currentState { get; private set; }
         public float speed { get; set; } = 1f;
+        float stateTime;
+        void Update()
+        {
+            if (currentState == null) { if (defaultState != null) Play(defaultState); return; }
+            stateTime += Time.deltaTime * speed;
+            if (transitions.TryGetValue(currentState, out var next) && stateTime >= next.Value) Play(next.Key);
+        }
         public void Play(string stateName)
         {
+            stateTime = 0f;
             if (currentState != null && stateBehaviours.TryGetValue(currentState, out var old))
                 foreach (var b in old) b.OnStateExit(this, new AnimatorStateInfo { fullPathHash = currentState.GetHashCode() }, 0);
             currentState = stateName;

@@ -125,10 +125,8 @@ namespace LorreNix.TrackerManager
                     str_trackerNameSuffix,
                     64,
                     ref error);
-                if (str_trackerNameSuffix.ToString() != "")
-                {
-                    deviceNameList.Add(str_trackerNameSuffix.ToString());
-                }
+                // An empty slot keeps its place, so a name's position is its device index.
+                deviceNameList.Add(str_trackerNameSuffix.ToString());
             }
             return deviceNameList;
         }
@@ -356,6 +354,7 @@ namespace LorreNix.TrackerManager
                         {
                             usedtracker.ID = aviableTrackers[0].ID;
                             usedtracker.SetIndex(aviableTrackers[0].SteamVR_Index);
+                            usedtracker.transform = aviableTrackers[0].transform;
                             aviableTrackers.RemoveAt(0);
                         }
                     }

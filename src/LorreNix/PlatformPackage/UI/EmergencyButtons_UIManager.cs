@@ -72,13 +72,13 @@ namespace LorreNix.PlatformPackage.UI
             {
                 foreach (Button restartButton in restartButtons)
                 {
-                    restartButton.gameObject.SetActive(!MotionVR_Manager.instance.isInEmergencyStop);
+                    restartButton.gameObject.SetActive(MotionVR_Manager.instance.isInEmergencyStop);
                 }
 
 
-                foreach (Button emergencyButton in restartButtons)
+                foreach (Button emergencyButton in emergencyStopButtons)
                 {
-                    emergencyButton.gameObject.SetActive(MotionVR_Manager.instance.isInEmergencyStop);
+                    emergencyButton.gameObject.SetActive(!MotionVR_Manager.instance.isInEmergencyStop);
                 }
 
                 emergencyPopUp.SetActive(MotionVR_Manager.instance.isInEmergencyStop);

@@ -183,7 +183,7 @@ namespace LorreNix.PlatformPackage.UI
                 presetButtons[1].interactable = !isRunning && (MotionVR_Manager.instance.isParked || MotionVR_Manager.instance.isCentered);
                 presetButtons[2].interactable = !isRunning && !MotionVR_Manager.instance.isCentered;
             }
-            if (MotionVR_Manager.GetUserSettings().platformType != PlatformType.Simulator)
+            if (MotionVR_Manager.IsCurrentSystemValid() && MotionVR_Manager.GetUserSettings().platformType != PlatformType.Simulator)
             {
                 PopUpInitialization.SetActive(MotionVR_Manager.GetCurrentSystem().isPlatformInitialized && MotionVR_Manager.GetCurrentSystem().isPlatformInitializing);
             }
