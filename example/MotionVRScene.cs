@@ -1,12 +1,14 @@
 // Scene 0's motion platform (MotionVR): the MotionVR_Manager (kept across loads by its own Awake;
 // its systems, factors and user settings as the serializer fills them), the MotionVR_Controller fed
-// by the head camera, and the MotionVR canvas: the platform panel (MotionVR_UIManager: state and
-// search button, global and per-axis factor sliders with feedback and preview texts, the preview
-// with MotionVR_AxisFeedBack's cursors, the presets and options, the information hovers and the
-// shutdown popup; MotionVR_UI_FactorSettings on the same sliders), the sub panel
-// (MotionVR_SubUIManager's amplitude slider) with its amplitude preset buttons, the emergency
-// stop and restart buttons with their popup (EmergencyButtons_UIManager) and the initialisation
-// overlay over the menu's start button (StartButtonBlocker).
+// by the head camera, the MotionVR tab of the platform drawer (MotionVR_UIManager, on the MotionVR
+// canvas: state and search button, global and per-axis factor sliders with feedback and preview
+// texts, the preview with MotionVR_AxisFeedBack's cursors, the presets and options, the
+// information hovers and the shutdown popup; MotionVR_UI_FactorSettings on the same sliders), the
+// MotionVR sub panel and amplitude presets in the sub panel column (MotionVR_SubUIManager), the
+// emergency stop and restart buttons with their popup (EmergencyButtons_UIManager) and the
+// initialisation overlay over the menu's start button (StartButtonBlocker). The drawer and the
+// column are StaticVRScene.cs's (MainPlatformPanel, SubPlatformPanel).
+using LorreNix.PlatformPackage;
 using LorreNix.PlatformPackage.MotionVR;
 using LorreNix.PlatformPackage.UI;
 using UnityEngine;
@@ -28,7 +30,6 @@ namespace Example
         public static Button MotionVRParkButton, MotionVRCenteredButton, MotionVRRegularButton, MotionVRSearchButton;
         public static Button MotionVRStopButton, MotionVRRestartButton;
         public static Button[] MotionVRAmplitudePresets;
-        public static GameObject MotionVRSubPanelObject, MotionVRAmplitudePresetsObject;
 
         /// <summary>Amplitudes of the sub panel's preset buttons.</summary>
         public static readonly float[] MotionVRAmplitudes = { 0.25f, 0.5f, 0.75f, 1f };
@@ -43,8 +44,8 @@ namespace Example
 
             GameObject canvas = Obj("MotionVR");
             canvas.AddComponent<Canvas>();
-            MotionVRPlatformPanel(canvas.transform);
-            MotionVRSubPanelObjects(canvas.transform);
+            MotionVRPlatformPanel(canvas.transform, MainPlatformPanel.settingsPanel);
+            MotionVRSubPanelObjects(SubPlatformPanel);
             MotionVREmergencyObjects(canvas.transform);
 
             // The overlay over the menu's start button while the platform initialises.
@@ -57,16 +58,16 @@ namespace Example
             MotionVRStartBlocker.SubText = Label("SubText", content.transform);
         }
 
-        static void MotionVRPlatformPanel(Transform canvas)
+        static void MotionVRPlatformPanel(Transform canvas, Transform settingsPanel)
         {
-            // The manager stays active while its panel (the platform tab) is hidden.
+            // The manager stays active while its panel (the MotionVR tab) is hidden.
             MotionVR_UIManager ui = MotionVRPanel = Add<MotionVR_UIManager>("MotionVR_UIManager", canvas);
-            Transform panel = (ui.mainPanel = Obj("Panel_MotionVR", canvas)).transform;
+            Transform panel = (ui.mainPanel = Obj("Panel_MotionVR", settingsPanel, false)).transform;
 
             Transform state = Obj("State", panel).transform;
             ui.TextPlatformState = Label("StateText", state);
             MotionVRSearchButton = ui.ButtonPlatformState = Button("SearchButton", state, "", ui.StartPlatform);
-            ui.TextButtonPlatformState = ui.ButtonPlatformState.GetComponentInChildren<Text>();
+            ui.TextButtonPlatformState = ui.ButtonPlatformState.GetComponentInChildren<Text>(true);
 
             Transform settings = Obj("MovementSettings", panel).transform;
             ui.TextTitleMovementSettings = Label("Title", settings);
@@ -115,10 +116,11 @@ namespace Example
             MotionVRParkButton = Button("ParkButton", options, "", ui.SetToParkPosition);
             MotionVRCenteredButton = Button("CenteredButton", options, "", ui.SetToCenteredPosition);
             MotionVRRegularButton = Button("RegularButton", options, "", ui.SetToRegularPosition);
-            ui.presetButtons = new[] { MotionVRParkButton, MotionVRCenteredButton, MotionVRRegularButton };
-            ui.TextButtonPark = MotionVRParkButton.GetComponentInChildren<Text>();
-            ui.TextButtonCentered = MotionVRCenteredButton.GetComponentInChildren<Text>();
-            ui.TextButtonRegular = MotionVRRegularButton.GetComponentInChildren<Text>();
+            // The panel's order: each button is off only in its own position (Regular: while running).
+            ui.presetButtons = new[] { MotionVRParkButton, MotionVRRegularButton, MotionVRCenteredButton };
+            ui.TextButtonPark = MotionVRParkButton.GetComponentInChildren<Text>(true);
+            ui.TextButtonCentered = MotionVRCenteredButton.GetComponentInChildren<Text>(true);
+            ui.TextButtonRegular = MotionVRRegularButton.GetComponentInChildren<Text>(true);
             ui.ToggleManuallyControlled = Add<Toggle>("ManualControl", options);
             ui.ToggleManuallyControlled.onValueChanged.AddListener(ui.SetControlledByUser);
             ui.TextToggleManualControl = Label("Label", ui.ToggleManuallyControlled.transform);
@@ -159,22 +161,23 @@ namespace Example
             feedback.informationBottomLabel = Info("DownLabel"); feedback.informationBottomValue = Info("DownValue"); feedback.informationBottomMax = Info("DownMax");
         }
 
-        static void MotionVRSubPanelObjects(Transform canvas)
+        static void MotionVRSubPanelObjects(SubPlatformPanel_UIManager column)
         {
-            MotionVRSubPanelObject = Obj("SubPanel_MotionVR", canvas);
-            MotionVR_SubUIManager sub = MotionVRSubPanel = MotionVRSubPanelObject.AddComponent<MotionVR_SubUIManager>();
-            sub.TextTitleMovementSettings = Label("Title", MotionVRSubPanelObject.transform);
-            sub.TextGlobalLabel = Label("Label", MotionVRSubPanelObject.transform);
-            sub.SliderGlobal = Add<Slider>("Slider", MotionVRSubPanelObject.transform);
+            Transform subPanel = (column.SubPanel_MotionVR = Obj("SubPanel_MotionVR", column.transform)).transform;
+            MotionVR_SubUIManager sub = MotionVRSubPanel = subPanel.gameObject.AddComponent<MotionVR_SubUIManager>();
+            SetField(sub, "_isVisible", true);
+            sub.TextTitleMovementSettings = Label("Title", subPanel);
+            sub.TextGlobalLabel = Label("Label", subPanel);
+            sub.SliderGlobal = Add<Slider>("Slider", subPanel);
             sub.SliderGlobal.value = 1f;
-            sub.TextGlobalFeedback = Label("Feedback", MotionVRSubPanelObject.transform);
+            sub.TextGlobalFeedback = Label("Feedback", subPanel);
 
-            MotionVRAmplitudePresetsObject = Obj("SubPanel_AmplitudePresets_MotionVR", canvas);
+            Transform presets = (column.SubPanel_AmplitudePresets_MotionVR = Obj("SubPanel_AmplitudePresets_MotionVR", column.transform)).transform;
             MotionVRAmplitudePresets = new Button[MotionVRAmplitudes.Length];
             for (int i = 0; i < MotionVRAmplitudes.Length; i++)
             {
                 float amplitude = MotionVRAmplitudes[i];
-                MotionVRAmplitudePresets[i] = Button("Preset" + (i + 1), MotionVRAmplitudePresetsObject.transform,
+                MotionVRAmplitudePresets[i] = Button("Preset" + (i + 1), presets,
                     (amplitude * 100f).ToString("F0") + "%", () => sub.LoadAmplitudePreset(amplitude));
             }
         }
@@ -186,8 +189,8 @@ namespace Example
             MotionVRRestartButton = Button("Restart", emergency.transform, "", emergency.StopEmergencyStop);
             emergency.emergencyStopButtons = new[] { MotionVRStopButton };
             emergency.restartButtons = new[] { MotionVRRestartButton };
-            emergency.emergencyStopButtonLabels = new[] { MotionVRStopButton.GetComponentInChildren<Text>() };
-            emergency.emergencyReleaseButtonLabels = new[] { MotionVRRestartButton.GetComponentInChildren<Text>() };
+            emergency.emergencyStopButtonLabels = new[] { MotionVRStopButton.GetComponentInChildren<Text>(true) };
+            emergency.emergencyReleaseButtonLabels = new[] { MotionVRRestartButton.GetComponentInChildren<Text>(true) };
             emergency.emergencyPopUp = Obj("EmergencyPopUp", emergency.transform, false);
             emergency.emergencyPanelHeader = Label("Header", emergency.emergencyPopUp.transform);
             emergency.emergencyPanelContent = Label("Content", emergency.emergencyPopUp.transform);

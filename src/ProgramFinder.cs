@@ -5,6 +5,7 @@ using UnityEngine;
 public class ProgramFinder : MonoBehaviour {
     public static string FindByDisplayName(string name) {
         //Get all shortcuts
+        if (Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms) == "") return "";
         var myDir = new DirectoryInfo(
             Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms));
         FileInfo[] FileList = myDir.GetFiles("*" + name + "*", SearchOption.AllDirectories);

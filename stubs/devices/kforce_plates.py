@@ -2,7 +2,7 @@
 """Stand-in for the two KFORCE force plates (left and right) on their USB serial ports.
 
 Each plate is a pseudo-terminal linked as /dev/ttyUSB<n> (the first two free numbers), where
-Mono's SerialPort.GetPortNames lists it; the links are removed on exit (end of input, SIGINT,
+Mono's SerialPort.GetPortNames lists it; the links are removed on exit (SIGINT,
 SIGTERM). Each plate reads one-byte commands (the values of StaticVRByteCode):
   0x01 GET_NAME                answers its name, "KFORCEPlateL" or "KFORCEPlateR"
   0x02 STOP_DATAFLOW           stops the frames

@@ -34,7 +34,7 @@ namespace LorreNix.MathFunctions
 
         public static void AbortAll()
         {
-            foreach (CalculationThread calculationThread in calculationThreads)
+            foreach (CalculationThread calculationThread in calculationThreads.ToArray())
             {
                 calculationThread?.Abort();
             }

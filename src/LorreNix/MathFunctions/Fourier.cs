@@ -70,6 +70,7 @@ namespace LorreNix.MathFunctions
 
         private IEnumerator CoroutineFourier(List<float> data)
         {
+            threadRunning = true;
             try
             {
                 thread = new Thread(() =>
@@ -83,7 +84,6 @@ namespace LorreNix.MathFunctions
                 Debug.LogError("Exception catch on fourier thread start : " + e.Message + ". Starting function in main thread...");
                 ThreadedFourier(data);
             }
-            threadRunning = true;
             yield return new WaitWhile(() => threadRunning);
             
             callback_textureReady?.Invoke(GetTexture());
@@ -141,8 +141,8 @@ namespace LorreNix.MathFunctions
             {
                 float frequency = waveletParameters.GetFrequency(Mathf.RoundToInt((float)waveletParameters.frequencyCount * r / textureSize));
 
-                int lowerIndex = Mathf.Clamp(Mathf.FloorToInt(data.Count * frequency / waveletParameters.sampling), 0, data.Count - 1);
-                int upperIndex = Mathf.Clamp(lowerIndex + 1, 0, data.Count - 1);
+                int lowerIndex = Mathf.Clamp(Mathf.FloorToInt(data.Count * frequency / waveletParameters.sampling), 0, result.Length - 1);
+                int upperIndex = Mathf.Clamp(lowerIndex + 1, 0, result.Length - 1);
                 float magnitude = Mathf.Lerp((float)result[lowerIndex].Magnitude, (float)result[upperIndex].Magnitude, Mathf.InverseLerp(lowerIndex, upperIndex, data.Count * frequency / waveletParameters.sampling));
                 
                 colorTable[textureSize - 1 - r] = ColorFromValue(magnitude, frequency);
@@ -170,7 +170,7 @@ namespace LorreNix.MathFunctions
             {
                 frequencyIndex = array[i].Magnitude > array[frequencyIndex].Magnitude ? i : frequencyIndex;
             }
-            return FourierIndexToFrequency(frequencyIndex, array.Length, 1 / Time.fixedDeltaTime);
+            return FourierIndexToFrequency(frequencyIndex, array.Length * 2, 1 / Time.fixedDeltaTime);
         }
     }
 }

@@ -168,7 +168,7 @@ namespace LorreNix.MathFunctions
             {
                 List<float> distance = new List<float>(data.Select(x => MathUtilities.DistanceToLine(x, mainLine_slope, mainLine_origin)));
 
-                return 2 * Mathf.Sqrt(4.6f * MathUtilities.Variance(distance));
+                return 2 * Mathf.Sqrt(4.6f * distance.Average(d => d * d));
             }
 
             public static float GetEllipseLength_ConfidenceRegion90(List<Vector2> data, float mainLine_slope, float mainLine_origin, Vector2 pivot)
@@ -178,7 +178,7 @@ namespace LorreNix.MathFunctions
 
                 List<float> distance = new List<float>(data.Select(x => MathUtilities.DistanceToLine(x, perpendicularLine_slope, perpendicularLine_origin)));
 
-                return 2 * Mathf.Sqrt(4.6f * MathUtilities.Variance(distance));
+                return 2 * Mathf.Sqrt(4.6f * distance.Average(d => d * d));
             }
         }
     }

@@ -31,6 +31,7 @@ namespace LorreNix.MathFunctions
 
         private IEnumerator CoroutinePolar(List<Vector2> data)
         {
+            threadRunning = true;
             try
             {
                 thread = new Thread(() =>
@@ -44,7 +45,6 @@ namespace LorreNix.MathFunctions
                 Debug.LogError("Exception catch on polar thread start : " + e.Message + ". Starting function in main thread...");
                 ThreadedPolar(data);
             }
-            threadRunning = true;
             yield return new WaitWhile(() => threadRunning);
             
             callback_textureReady?.Invoke(GetTexture());

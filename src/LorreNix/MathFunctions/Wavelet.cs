@@ -71,6 +71,7 @@ namespace LorreNix.MathFunctions
 
         IEnumerator CoroutineWavelet(List<float> data)
         {
+            threadRunning = true;
             try
             {
                 // The lambda captures data, so the worker reads the caller's list while it runs.
@@ -84,7 +85,6 @@ namespace LorreNix.MathFunctions
                 Debug.LogError("Exception catch on wavelet thread start : " + e.Message + ". Starting function in main thread...");
                 ThreadedWavelet(data);
             }
-            threadRunning = true;
             // Reports progress once per physics step until the worker clears threadRunning.
             while (threadRunning)
             {
