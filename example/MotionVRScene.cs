@@ -40,7 +40,7 @@ namespace Example
 
             MotionVRController = Add<MotionVR_Controller>("MotionVR_Controller");
             MotionVRController.targetTransform = MenuHead;
-            MotionVRController.basePosition = MenuHead != null ? MenuHead.position : Vector3.zero;
+            MotionVRController.basePosition = MenuHead.position;
 
             GameObject canvas = Obj("MotionVR");
             canvas.AddComponent<Canvas>();
@@ -49,7 +49,7 @@ namespace Example
             MotionVREmergencyObjects(canvas.transform);
 
             // The overlay over the menu's start button while the platform initialises.
-            GameObject blocker = Obj("StartButtonBlocker", MenuStartButton != null ? MenuStartButton.transform.parent : canvas.transform);
+            GameObject blocker = Obj("StartButtonBlocker", MenuStartButton.transform.parent);
             GameObject content = Obj("Content", blocker.transform, false);
             content.AddComponent<Image>();
             MotionVRStartBlocker = blocker.AddComponent<StartButtonBlocker>();

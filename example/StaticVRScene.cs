@@ -80,7 +80,7 @@ namespace Example
             ui.TextPlatformState = Label("StateText", state);
             ui.ImagePlatformState = Add<Image>("StateImage", state);
             ui.ButtonPlatformState = Button("SearchButton", state, "", ui.Activate);
-            ui.Text_searchButton = ui.ButtonPlatformState.GetComponentInChildren<Text>();
+            ui.Text_searchButton = ui.ButtonPlatformState.GetComponentInChildren<Text>(true);
             ui.Text_selectedModel = Label("SelectedModel", state);
 
             Transform raw = Obj("RawData", panel).transform;
@@ -100,7 +100,7 @@ namespace Example
             ui.smoothDataInformations = ui.Text_SmoothDataAndSettings.gameObject.AddComponent<UIElementHover>();
             ui.Cursor_Smooth = RectObj("CursorSmooth", smooth);
             StaticVRTareButton = Button("TareButton", smooth, "", ui.Tare);
-            ui.Text_translation_Tare = StaticVRTareButton.GetComponentInChildren<Text>();
+            ui.Text_translation_Tare = StaticVRTareButton.GetComponentInChildren<Text>(true);
             ui.Text_translation_Lissage = Label("SmoothnessLabel", smooth);
             ui.Slider_Smoothness = Add<Slider>("SmoothnessSlider", smooth);
             ui.Slider_Smoothness.minValue = 0.1f;

@@ -166,7 +166,7 @@ namespace Tests
             Engine.Step(1, 0.02f);
             Assert.False(Engine.Running);
             Assert.Empty(CalculationThread.calculationThreads);
-            Assert.False(Logged("Exception"));
+            Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
         }
     }
 }

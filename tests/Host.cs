@@ -32,6 +32,8 @@ namespace Tests
 
         public void Dispose()
         {
+            // The program ends as a player does: OnApplicationQuit stops the scripts' threads.
+            if (Engine.Running) { Application.Quit(); Engine.StepUntil(() => !Engine.Running, 10f); }
             Debug.logged -= OnLog;
             Engine.Reset();
             Directory.SetCurrentDirectory(previousDir);

@@ -231,7 +231,11 @@ namespace Tests
             Assert.Equal(1f, factors.Factor_Front);
             Assert.True(MotionVRPanel.SliderFront.interactable);
 
-            // The platform counts as initialised without its port: the modifiers still mix.
+            // The platform counts as initialised without its port: the modifiers still mix. The
+            // head feeds them (5° down is half the pitch amplitude) until custom ones are sent.
+            MenuHead.localRotation = Quaternion.Euler(5, 0, 0);
+            Engine.Step();
+            Assert.Equal(0.5f, MotionVR_Manager.GetModifiers().Pitch, 3);
             Send(0.5f, -0.25f, 0);
             Engine.Step();
             Assert.Equal("5.0", MotionVRFeedback.informationFrontValue.text);
@@ -334,6 +338,7 @@ namespace Tests
             Application.Quit();
             Engine.Step();
             Assert.False(Engine.Running);
+            Assert.DoesNotContain(Log, l => l.Contains("NullReferenceException") && l.Contains("MotionVR"));
         }
     }
 }

@@ -187,7 +187,7 @@ namespace UnityEngine
                 for (Type b = t; b != null && b != typeof(object) && b != typeof(Object); b = b.BaseType)
                     list.InsertRange(0, b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
-                            && !(f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>))));
+                            && f.FieldType != typeof(DateTime) && !(f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>))));
                 return list;
             }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization ms)

@@ -2,8 +2,9 @@
 """Stand-in for the two KFORCE force plates (left and right) on their USB serial ports.
 
 Each plate is a pseudo-terminal linked as /dev/ttyUSB<n> (the first two free numbers), where
-Mono's SerialPort.GetPortNames lists it; the links are removed on exit (SIGINT,
-SIGTERM). Each plate reads one-byte commands (the values of StaticVRByteCode):
+Mono's SerialPort.GetPortNames lists it (a dangling link there is replaced); the links are
+removed on exit (SIGINT, SIGTERM, or the process that started it ending). Each plate reads
+one-byte commands (the values of StaticVRByteCode):
   0x01 GET_NAME                answers its name, "KFORCEPlateL" or "KFORCEPlateR"
   0x02 STOP_DATAFLOW           stops the frames
   0x03 START_DATAFLOW          starts the frames
@@ -34,9 +35,12 @@ SIDES = ("left", "right")
 
 
 def parse_loads(text):
-    values = [float(v) for v in text.replace(",", " ").split()]
+    try:
+        values = [float(v) for v in text.replace(",", " ").split()]
+    except ValueError:
+        values = []
     if len(values) != 4:
-        raise ValueError("four loads expected (front-left front-right rear-left rear-right): " + text)
+        raise argparse.ArgumentTypeError("four loads in kg expected (front-left front-right rear-left rear-right): " + text.strip())
     return values
 
 
@@ -47,6 +51,8 @@ class Plate:
         tty.setraw(self.slave)  # the slave stays open here: the master never sees the port as hung up
         os.set_blocking(self.master, False)
         self.link = "/dev/ttyUSB%d" % number
+        if os.path.lexists(self.link):  # a link left dangling by a stand-in that was killed
+            os.unlink(self.link)
         os.symlink(os.ttyname(self.slave), self.link)
         self.flowing = False
         self.period = 1 / 75
@@ -94,7 +100,7 @@ class Plate:
 def free_numbers(count):
     numbers, n = [], 0
     while len(numbers) < count:
-        if not os.path.lexists("/dev/ttyUSB%d" % n):
+        if not os.path.exists("/dev/ttyUSB%d" % n):
             numbers.append(n)
         n += 1
     return numbers
@@ -110,12 +116,15 @@ class LoadFile:
             if stamp == self.stamp:
                 return
             self.stamp = stamp
+            loads = {}
             with open(self.path) as f:
                 for line in f:
                     parts = line.split(None, 1)
                     if len(parts) == 2 and parts[0].lower() in SIDES:
-                        plates[SIDES.index(parts[0].lower())].loads = parse_loads(parts[1])
-        except (OSError, ValueError) as e:
+                        loads[SIDES.index(parts[0].lower())] = parse_loads(parts[1])
+            for side, values in loads.items():
+                plates[side].loads = values
+        except (OSError, argparse.ArgumentTypeError) as e:
             print("kforce_plates: %s" % e, file=sys.stderr, flush=True)
 
 
@@ -140,7 +149,8 @@ def main():
             print(plate.name, plate.link, flush=True)
 
         next_check = 0.0
-        while not stop:
+        parent = os.getppid()
+        while not stop and os.getppid() == parent:  # the program that started it has gone: stop
             now = time.monotonic()
             if load_file and now >= next_check:
                 load_file.read(plates)

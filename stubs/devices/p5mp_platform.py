@@ -1,9 +1,9 @@
 #!/usr/bin/env python3
 """Stands in for the ProSimu P5MP motion platform (four electric cylinders) on its serial port.
 
-The program opens the platform as COM<n> under the Windows name \\\\.\\COM<n>; under Mono that name
-is opened as a plain path relative to the working directory. This stand-in makes a pseudo-terminal
-and links it there (the link's name is the 8 characters \\\\.\\COM<n>), so start it in the
+The program opens the platform as COM<n> under the Windows name \\\\.\\COM<n>; Mono opens that
+name as a plain path relative to the working directory (MONO_IOMAP=all leaves it as it is). This
+stand-in makes a pseudo-terminal and links it there under that very name, so start it in the
 program's working directory with the COMIndex of MotionVR.settings:
 
     python3 stubs/devices/p5mp_platform.py 7            # or: ... 7 --dir /path/to/workdir

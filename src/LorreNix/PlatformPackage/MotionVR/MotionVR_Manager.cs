@@ -408,7 +408,7 @@ namespace LorreNix.PlatformPackage.MotionVR
         /// </summary>
         private void OnApplicationQuit()
         {
-            if (GetCurrentSystem().isPlatformConnected && GetCurrentSystem().isPlatformInitialized)
+            if (IsCurrentSystemValid() && GetCurrentSystem().isPlatformConnected && GetCurrentSystem().isPlatformInitialized)
             {
                 Application.CancelQuit();
             }

@@ -553,7 +553,7 @@ namespace LorreNix.PlatformPackage.StaticVR
             {
                 Debug.LogWarning("<color=#0BA8E8><b>[StaticVR/ThreadException]</b></color> Abord exception catched : " + e.Message);
 
-                for (int i = portNames.Length - 1; i >= 0; i--)
+                for (int i = (ports?.Length ?? 0) - 1; i >= 0; i--)
                 {
                     if (ports[i] != null && ports[i].IsOpen)
                     {
