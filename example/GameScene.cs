@@ -39,6 +39,10 @@ namespace Example
             GameHead.AddComponent<Camera>();
             GameHead.AddComponent<SteamVR_Behaviour_Pose>().inputSource = SteamVR_Input_Sources.Head;
             GameHead.transform.localPosition = new Vector3(0, 1.7f, 0);
+            // The motion platform follows the head here too (the manager is kept from the menu).
+            var motionController = GameHead.AddComponent<LorreNix.PlatformPackage.MotionVR.MotionVR_Controller>();
+            motionController.targetTransform = GameHead.transform;
+            motionController.basePosition = GameHead.transform.position;
             GameBackTracker = Obj("Tracker (back)", GameRig.transform);
             GameBackTracker.AddComponent<SteamVR_Behaviour_Pose>().inputSource = SteamVR_Input_Sources.Waist;
             GameBackTracker.AddComponent<OverrideByTracker>().trackerIndex = 0;
