@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
         public int targetDisplay { get; set; }
-        public float fieldOfView { get; set; } = 60f;
     }
 
     public class Light : Behaviour
@@ -23,14 +22,11 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour
     {
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public AudioClip clip { get; set; }
         public bool isPlaying { get; private set; }
         /// <summary>How many times Play was called (nothing is heard).</summary>
         public int playCount { get; private set; }
@@ -38,24 +34,14 @@ namespace UnityEngine
         public void Stop() => isPlaying = false;
     }
 
-    public class Shader : Object { }
-
     public class Material : Object
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public Material() { }
         public Material(Material source) { foreach (var kv in source.values) values[kv.Key] = kv.Value; }
-        public Color color { get => GetColor("_Color"); set => values["_Color"] = value; }
         public void SetVector(string name, Vector4 value) => values[name] = value;
         public Vector4 GetVector(string name) => values.TryGetValue(name, out object v) ? (Vector4)v : default(Vector4);
-        public void SetFloat(string name, float value) => values[name] = value;
-        public float GetFloat(string name) => values.TryGetValue(name, out object v) ? (float)v : 0f;
-        public Color GetColor(string name) => values.TryGetValue(name, out object v) ? (Color)v : Color.white;
         public void SetTextureScale(string name, Vector2 value) => values[name + "_ST.scale"] = value;
-        public Vector2 GetTextureScale(string name) => values.TryGetValue(name + "_ST.scale", out object v) ? (Vector2)v : Vector2.one;
-        public void SetTextureOffset(string name, Vector2 value) => values[name + "_ST.offset"] = value;
-        public Vector2 GetTextureOffset(string name) => values.TryGetValue(name + "_ST.offset", out object v) ? (Vector2)v : Vector2.zero;
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
     }
 
     public class Renderer : Component
@@ -76,9 +62,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float emissionRate { get; set; } = 10f;
-        public bool isPlaying { get; private set; } = true;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 
     public struct AnimatorStateInfo
@@ -119,8 +102,6 @@ namespace UnityEngine
             if (stateBehaviours.TryGetValue(stateName, out var list))
                 foreach (var b in list) b.OnStateEnter(this, new AnimatorStateInfo { fullPathHash = stateName.GetHashCode() }, 0);
         }
-        public void SetTrigger(string name) => Play(name);
-        public void SetBool(string name, bool value) { }
     }
 
     public class Collider : Component
@@ -163,8 +144,7 @@ namespace UnityEngine
 
         static List<Collider> Active() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToList();
 
-        /// <summary>OnTriggerEnter once when two colliders, one a trigger, start to overlap;
-        /// OnTriggerExit when they part.</summary>
+        /// <summary>OnTriggerEnter once when two colliders, one a trigger, start to overlap.</summary>
         internal static void CheckTriggers()
         {
             List<Collider> all = Active();
@@ -174,7 +154,6 @@ namespace UnityEngine
                     if ((all[i].isTrigger || all[j].isTrigger) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects(all[j].bounds))
                         now.Add((all[i], all[j]));
             foreach (var pair in now.Where(p => !touching.Contains(p)).ToList()) Send(pair, "OnTriggerEnter");
-            foreach (var pair in touching.Where(p => !now.Contains(p) && p.Item1 && p.Item2).ToList()) Send(pair, "OnTriggerExit");
             touching.Clear();
             touching.UnionWith(now);
         }
@@ -206,17 +185,12 @@ namespace UnityEngine
     }
 
     public class Sprite : Object { public Texture2D texture { get; set; } }
-    public class Font : Object { }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { ARGB32 = 5, RGBA32 = 4, RGB24 = 3 }
 
     public class Texture2D : Texture
@@ -231,7 +205,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
 

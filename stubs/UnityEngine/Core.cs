@@ -109,7 +109,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
         public string tag { get => objectTag; set => objectTag = value; }
-        public int layer { get; set; }
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => objectTag == t;
@@ -172,18 +171,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in components.ToArray())
-                if (c is Behaviour) Engine.Call(c, methodName, value == null ? new object[0] : new[] { value });
-        }
 
         public static GameObject Find(string name)
         {
@@ -193,8 +180,7 @@ namespace UnityEngine
                     .FirstOrDefault(g => g != null && g.activeInHierarchy);
             return Engine.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }
 
     public class Component : Object
@@ -213,8 +199,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => owner.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -257,22 +241,13 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var co in Engine.coroutines) if (co.owner == this && co.Root == routine) co.done = true; }
         public void StopCoroutine(string methodName) { foreach (var co in Engine.coroutines) if (co.owner == this && co.Root.GetType().Name.Contains("<" + methodName + ">")) co.done = true; }
-        public void StopAllCoroutines() { foreach (var co in Engine.coroutines) if (co.owner == this) co.done = true; }
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time, -1f));
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(InvokeLater(methodName, time, repeatRate));
-        public void CancelInvoke() { foreach (var co in Engine.coroutines) if (co.owner == this && co.invoke != null) co.done = true; }
-        public bool IsInvoking(string methodName) => Engine.coroutines.Any(co => co.owner == this && co.invoke == methodName && !co.done);
-        IEnumerator InvokeLater(string methodName, float time, float repeat)
+        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
+        IEnumerator InvokeLater(string methodName, float time)
         {
-            Engine.coroutines[Engine.coroutines.Count - 1].invoke = methodName;
             yield return new WaitForSeconds(time);
-            do
-            {
-                Engine.Call(this, methodName);
-                if (repeat >= 0f) yield return new WaitForSeconds(repeat);
-            } while (repeat >= 0f);
+            Engine.Call(this, methodName);
         }
-        public static void print(object message) => Debug.Log(message);
+
     }
 
     public class Transform : Component, IEnumerable
@@ -296,16 +271,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentTransform == null) return;
-            parentTransform.children.Remove(this);
-            parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.parentTransform) if (t == other) return true; return false; }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -373,8 +338,6 @@ namespace UnityEngine
             return new Vector3(Div(q.x, s.x), Div(q.y, s.y), Div(q.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
@@ -393,16 +356,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRot = localRot * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition) { if (worldPosition != position) rotation = Quaternion.LookRotation(worldPosition - position); }
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null); }
     }
 
     public enum Space { World, Self }
@@ -425,7 +378,6 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingFor;
         internal bool done;
-        internal string invoke;
         internal int stepFrame;
         internal IEnumerator Root { get; }
 

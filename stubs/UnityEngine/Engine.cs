@@ -41,7 +41,6 @@ namespace UnityEngine
         }
         internal static int SceneIndex(string name) => scenes.FindIndex(s => s.Key == name);
         internal static string SceneName(int index) => index >= 0 && index < scenes.Count ? scenes[index].Key : "";
-        internal static int SceneCount => scenes.Count;
         internal static void RequestLoad(int index)
         {
             if (index < 0 || index >= scenes.Count) { Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been added to the build settings."); return; }
@@ -99,7 +98,6 @@ namespace UnityEngine
         /// <summary>Runs the loop in real time until Application.Quit goes through.</summary>
         public static void Run(Action beforeFrame = null)
         {
-            Time.realTime = true;
             clock.Restart();
             double last = 0;
             while (Running)
@@ -280,7 +278,7 @@ namespace UnityEngine
 
         static GameObject CloneObjects(GameObject source, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name, source.transform is RectTransform) { active = source.active, tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name, source.transform is RectTransform) { active = source.active, tag = source.tag };
             map[source] = go;
             Transform st = source.transform, t = go.transform;
             t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;

@@ -26,7 +26,6 @@ namespace UnityEngine
         }
         public static string productName { get; set; } = "Program";
         public static string version { get; set; } = "1.0.0";
-        public static bool isPlaying => true;
         public static SystemLanguage systemLanguage =>
             Enum.TryParse(System.Globalization.CultureInfo.CurrentUICulture.Parent.EnglishName, out SystemLanguage l) ? l : SystemLanguage.English;
         public static void Quit() => Engine.quitRequested = true;
@@ -37,13 +36,12 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static bool realTime, inFixedStep;
+        internal static bool inFixedStep;
         static float frameDelta, scaled, unscaled;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta * timeScale;
-        public static float unscaledDeltaTime => frameDelta;
         public static float smoothDeltaTime { get; private set; }
         public static float time => inFixedStep ? fixedTime : scaled;
         public static float unscaledTime => unscaled;
@@ -62,7 +60,7 @@ namespace UnityEngine
         {
             frameDelta = scaled = unscaled = smoothDeltaTime = fixedTime = 0f;
             frameCount = 0;
-            timeScale = 1f; fixedDeltaTime = 0.02f; realTime = inFixedStep = false;
+            timeScale = 1f; fixedDeltaTime = 0.02f; inFixedStep = false;
         }
     }
 
@@ -117,25 +115,15 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static bool GetKey(KeyCode key) => held.Contains(Name(key));
         public static bool GetKeyDown(KeyCode key) => down.Contains(Name(key));
-        public static bool GetKeyUp(KeyCode key) => up.Contains(Name(key));
         public static bool GetKey(string name) => held.Contains(name);
         public static bool GetKeyDown(string name) => down.Contains(name);
-        public static bool GetKeyUp(string name) => up.Contains(name);
-        public static bool GetButton(string name) => held.Contains("button:" + name);
         public static bool GetButtonDown(string name) => down.Contains("button:" + name);
-        public static bool GetButtonUp(string name) => up.Contains("button:" + name);
         public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static bool GetMouseButton(int button) => held.Contains("mouse " + button);
-        public static bool GetMouseButtonDown(int button) => down.Contains("mouse " + button);
 
         // Host side.
         public static void Press(KeyCode key) => Press(Name(key));
         public static void Release(KeyCode key) => Release(Name(key));
         public static void PressButton(string name) => Press("button:" + name);
-        public static void ReleaseButton(string name) => Release("button:" + name);
-        public static void PressMouse(int button) => Press("mouse " + button);
-        public static void ReleaseMouse(int button) => Release("mouse " + button);
         public static void SetAxis(string name, float value) => axes[name] = Mathf.Clamp(value, -1f, 1f);
         /// <summary>Presses a key for the next frame only (down, held, then up).</summary>
         public static void Tap(KeyCode key) { Press(key); tapped.Add(Name(key)); }
@@ -165,9 +153,7 @@ namespace UnityEngine
         public int systemWidth { get; set; } = 1920;
         public int systemHeight { get; set; } = 1080;
         public bool active { get; private set; }
-        public int refreshRate { get; private set; }
-        public void Activate() => active = true;
-        public void Activate(int width, int height, int refreshRate) { active = true; systemWidth = width; systemHeight = height; this.refreshRate = refreshRate; }
+        public void Activate(int width, int height, int refreshRate) { active = true; systemWidth = width; systemHeight = height; }
     }
 
     public static class SystemInfo
@@ -207,7 +193,6 @@ namespace UnityEngine
             obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, settings);
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, settings);
     }
 
     public interface ISerializationCallbackReceiver
@@ -237,12 +222,10 @@ namespace UnityEngine.SceneManagement
     {
         public int buildIndex { get; internal set; }
         public string name => Engine.SceneName(buildIndex);
-        public bool IsValid() => buildIndex >= 0;
     }
 
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings => Engine.SceneCount;
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.activeScene };
         public static void LoadScene(int sceneBuildIndex) => Engine.RequestLoad(sceneBuildIndex);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.RequestLoad(sceneBuildIndex);
