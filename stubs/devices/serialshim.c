@@ -13,6 +13,8 @@
  * When the program on the other side of a pseudo-terminal exits, reads on the port return 0 (end of
  * file), which Mono's SerialPort takes for "no byte" forever; a serial port whose device has gone
  * fails instead, so on a port set up through the modem ioctls above, such a read fails with EIO.
+ * Mono's SerialPort, when the thread opening a port is aborted before the port's descriptor is
+ * set, closes descriptor 0 when the port is finalized; the standard streams are left open here.
  * Built and preloaded by env.sh. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -107,6 +109,8 @@ int close(int fd)
     static int (*real_close)(int);
     if (!real_close)
         real_close = (int (*)(int))dlsym(RTLD_NEXT, "close");
+    if (fd >= 0 && fd <= 2)
+        return 0;
     if (fd >= 0 && fd < MAX_FDS) {
         serial[fd] = 0;
         lines[fd] = 0;
