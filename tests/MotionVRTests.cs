@@ -143,6 +143,7 @@ namespace Tests
             Engine.Step(2);
             Assert.True(Engine.Running);
             Assert.True(MotionVRPanel.PopUpInitialization.activeSelf);
+            Assert.Equal("Platform shutdown", MotionVRPanel.Text_PopUpInitializationHeader.text);
             Assert.True(Engine.StepUntil(() => !Engine.Running, 7f));
             Assert.InRange(Time.time - quitAt, 5f, 5.2f);
             Assert.True(Holds("cylinders 1638 1638 1638 1638"));

@@ -129,6 +129,9 @@ namespace LorreNix.PlatformPackage.UI
             TextToggleManualControl.text = translation_optionManual;
             TextToggleFlexibleMode.text = translation_optionFlexible;
             TextButtonPlatformState.text = translation_searchButton;
+            Text_PopUpInitializationHeader.text = translation_PopUpInitializationHeader;
+            Text_PopUpInitializationLabel1.text = translation_PopUpInitializationLabel1;
+            Text_PopUpInitializationLabel2.text = translation_PopUpInitializationLabel2;
         }
         
         void Update()
