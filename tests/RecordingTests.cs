@@ -86,8 +86,8 @@ namespace Tests
             Engine.Step();
         }
 
-        /// <summary>Starts the plates' stand-in with a sway from left to right and back at 0.5 Hz.</summary>
-        void StartSwayingPlates([CallerFilePath] string here = "")
+        /// <summary>Starts the plates' stand-in with a sway from left to right and back at hz (0: leaning left, still).</summary>
+        void StartSwayingPlates(double hz = 0.5, [CallerFilePath] string here = "")
         {
             string loads = Path.Combine(Dir, "loads.txt");
             swaying = true;
@@ -96,7 +96,7 @@ namespace Tests
                 var since = Stopwatch.StartNew();
                 while (swaying)
                 {
-                    double s = Math.Sin(2 * Math.PI * 0.5 * since.Elapsed.TotalSeconds);
+                    double s = Math.Cos(2 * Math.PI * hz * since.Elapsed.TotalSeconds);
                     double left = 10 * (1 + 0.5 * s), right = 10 * (1 - 0.5 * s);
                     File.WriteAllText(loads + ".tmp", string.Format(CultureInfo.InvariantCulture, "left {0} {0} {0} {0}\nright {1} {1} {1} {1}\n", left, right));
                     File.Copy(loads + ".tmp", loads, true);
@@ -216,6 +216,21 @@ namespace Tests
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(new[] { "Average;0;0;", "Amplitude;0;0;", "Length;0;0;" }, lines.SkipWhile(l => !l.StartsWith("Average;")).Take(3));
             Assert.Single(lines.Skip(11).TakeWhile(l => !l.StartsWith("=")));
+        }
+
+        [Fact]
+        public void StillLoadsOffCentreGiveNoAmplitudeNorLength()
+        {
+            StartSwayingPlates(0);
+            LoadMenu();
+            for (int i = 0; i < 100 && StaticVR_Manager.Input.GetAxis(false).x == 0; i++) Run(0.1);
+            Assert.True(Math.Abs(StaticVR_Manager.Input.GetAxis(false).x) > 0.1f);
+            string file = Path.Combine(Dir, "still.csv");
+            Recorder.StartRecording(file, true, false, false);
+            Run(0.5);
+            Recorder.StopRecording();
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal(new[] { "Amplitude;0;0;", "Length;0;0;" }, lines.SkipWhile(l => !l.StartsWith("Average;")).Skip(1).Take(2));
         }
 
         [Fact]

@@ -328,7 +328,7 @@ namespace LorreNix.PlatformPackage.Recorder
             }
             if (length == null)
             {
-                length = new StoredData(storedData);
+                length = new StoredData(Vector2.zero, Vector2.zero, new LogicalModifiers(0f, 0f, 0f));
             }
             else
             {
