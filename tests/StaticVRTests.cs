@@ -184,6 +184,14 @@ namespace Tests
             Assert.Equal(2 * (2 * x - 1), In.GetAxis(true).x, 4);
             Engine.Step(1);
             Assert.Equal(0.4f, StaticVRManager.staticVR_Analysis.movementAmplitude.y, 3);   // from 0 before the plates read
+
+            // Reset starts the analysis afresh: no direction changes are kept from before it.
+            StaticVR_Analysis analysis = StaticVRManager.staticVR_Analysis;
+            foreach (float v in new[] { 1f, -1f, 1f, -1f }) analysis.AddNewPosition(new Vector2(v, v));
+            Assert.NotEqual(0f, analysis.movementFrequency.x);
+            analysis.Reset();
+            analysis.AddNewPosition(Vector2.one);
+            Assert.Equal(Vector2.zero, analysis.movementFrequency);
         }
 
         [Fact]

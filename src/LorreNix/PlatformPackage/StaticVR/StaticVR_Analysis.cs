@@ -50,8 +50,10 @@ namespace LorreNix.PlatformPackage.StaticVR
             _positionsListSmoothed = new List<Vector2>();
 
             // On X axis
+            frequencyListX.Clear();
             _lastInversionReceptionTimeX = DateTime.Now;
             // On Y axis
+            frequencyListY.Clear();
             _lastInversionReceptionTimeY = DateTime.Now;
         }
 
@@ -59,6 +61,7 @@ namespace LorreNix.PlatformPackage.StaticVR
         {
             _nbValue++;
             averagePosition = ((averagePosition * (_nbValue-1)) + position)/_nbValue;
+            if (_nbValue == 1) _movementMin = _movementMax = position;
             
             _movementMin.x = Mathf.Min(_movementMin.x, position.x);
             _movementMin.y = Mathf.Min(_movementMin.y, position.y);
