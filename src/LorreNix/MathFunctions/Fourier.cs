@@ -137,7 +137,7 @@ namespace LorreNix.MathFunctions
                 result[k] = new Complex(sumReal, -sumImag);
             }
 
-            for (int r = 0; r < textureSize; r++)
+            for (int r = 0; r < textureSize && result.Length > 0; r++)
             {
                 float frequency = waveletParameters.GetFrequency(Mathf.RoundToInt((float)waveletParameters.frequencyCount * r / textureSize));
 
