@@ -379,9 +379,10 @@ namespace LorreNix.PlatformPackage.StaticVR
 
         private void StopSearchingThread()
         {
-            if (_searchingThread != null && _searchingThread.IsAlive)
+            Thread searchingThread = _searchingThread;
+            if (searchingThread != null && searchingThread.IsAlive)
             {
-                _searchingThread.Abort();
+                searchingThread.Abort();
             }
             _searchingThread = null;
         }
@@ -613,7 +614,7 @@ namespace LorreNix.PlatformPackage.StaticVR
                         compareValue = CompareName(portReadedName);
                     } while (compareValue != 1 && compareValue != 2 && compareValue != -1);
                 }
-                catch (System.TimeoutException e)
+                catch (System.Exception e) when (!(e is ThreadAbortException))
                 {
                     if (compareValue <= 0)
                     {
