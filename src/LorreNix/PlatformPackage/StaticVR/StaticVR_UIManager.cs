@@ -275,7 +275,7 @@ namespace LorreNix.PlatformPackage.StaticVR
             List<Vector2> tempList = new List<Vector2>();
             for (int i = 0; i < Mathf.Min(maxCount, list.Count); i++)
             {
-                tempList.Add(new Vector2((float)i / (Mathf.Min(maxCount, list.Count) - 1f), 0.5f + list[i] / 2));
+                tempList.Add(new Vector2((float)i / Mathf.Max(1f, Mathf.Min(maxCount, list.Count) - 1f), 0.5f + list[i] / 2));
             }
             return tempList.ToArray();
         }

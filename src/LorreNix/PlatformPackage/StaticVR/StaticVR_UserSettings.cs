@@ -46,10 +46,10 @@ namespace LorreNix.PlatformPackage.StaticVR
                 {
                     userSettings = JsonUtility.FromJson<StaticVR_UserSettings>(File.ReadAllText(path + "/StaticVR.settings"));
                 }
-                catch (System.Exception)
+                catch (System.Exception e)
                 {
                     userSettings = null;
-                    
+                    Debug.LogWarning("<color=#0BA8E8><b>[StaticVR]</b></color> Can't read settings at " + path + "/StaticVR.settings, default settings used : " + e.Message);
                 }            
                 if (userSettings == null)
                 {
