@@ -74,6 +74,16 @@ namespace Tests
         }
 
         [Fact]
+        public void BackTrackerDestroyedWithTheMenuNoLongerFollowsATracker()
+        {
+            Start(Headset);
+            Engine.LoadScene(FileDialogsIndex);
+            Engine.Step(2);
+            Devices(Headset + Tracker2);
+            Assert.Equal(1, Trackers.parentOfGenereated_TrackerGameObject.Find("Tracker_LHR-0002").childCount);   // its model only
+        }
+
+        [Fact]
         public void OverriddenObjectFollowsItsTrackerAndShowsOnlyWhileTracked()
         {
             Start(Headset + Tracker2);

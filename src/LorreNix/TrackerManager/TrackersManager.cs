@@ -106,6 +106,7 @@ namespace LorreNix.TrackerManager
 
             UpdateUsedTrackerList(_detectedTrackers);
 
+            OverrideByTracker.sceneElements.RemoveAll(x => x == null);
             foreach (OverrideByTracker obj in OverrideByTracker.sceneElements)
             {
                 obj.UpdateFromTrackerManager();
