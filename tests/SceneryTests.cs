@@ -237,6 +237,10 @@ namespace Tests
             Assert.Equal(0f, Yaw(Head), 2);
             Assert.Equal(0f, Head.position.x, 4);
             Assert.Equal(0f, Head.position.z, 4);
+
+            Head.localRotation = Quaternion.Euler(-40f, 20f, 0f);      // looking up: only the yaw is turned away
+            Scenes.SceneryRecenterManager.Recenter();
+            Assert.Equal(0f, Yaw(Head), 2);
         }
 
         [Fact]
