@@ -27,7 +27,7 @@ namespace LorreNix.TrackerManager
                 SteamVR_Index = trackerIndex;
                 if (transform)
                 {
-                    transform.gameObject.SetActive(true);
+                    transform.gameObject.SetActive(trackerIndex != -1);
                 }
             }
         }
@@ -354,8 +354,8 @@ namespace LorreNix.TrackerManager
                         if (aviableTrackers.Count > 0)
                         {
                             usedtracker.ID = aviableTrackers[0].ID;
-                            usedtracker.SetIndex(aviableTrackers[0].SteamVR_Index);
                             usedtracker.transform = aviableTrackers[0].transform;
+                            usedtracker.SetIndex(aviableTrackers[0].SteamVR_Index);
                             aviableTrackers.RemoveAt(0);
                         }
                     }
