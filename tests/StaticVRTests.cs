@@ -282,6 +282,21 @@ namespace Tests
         }
 
         [Fact]
+        public void DrawerSetsUpWithoutAMotionPlatformManager()
+        {
+            // A fresh player's scene holding the force plates and their drawer, built by the
+            // example's own builder, and no MotionVR_Manager.
+            LorreNix.PlatformPackage.MotionVR.MotionVR_Manager.instance = null;
+            Engine.RegisterScene("Plates", () => typeof(Example.Scenes).GetMethod("StaticVRObjects", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null));
+            Engine.LoadScene(0);
+            Engine.Step(2);
+            Assert.False(Logged("NullReferenceException"));
+            Assert.True(MainPlatformPanel.openOrCloseButton.gameObject.activeSelf);
+            Assert.False(MainPlatformPanel.headers[1].gameObject.activeSelf);   // no MotionVR tab
+            Assert.True(StaticVRPanel.PopUpDisconnected.activeSelf);            // not reading yet
+        }
+
+        [Fact]
         public void FramesAreParsedAcrossSplitReads()
         {
             Menu();   // the manager the reader logs through

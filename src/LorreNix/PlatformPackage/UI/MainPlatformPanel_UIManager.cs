@@ -41,14 +41,15 @@ namespace LorreNix.PlatformPackage.UI
             settingsPanel.anchoredPosition = _isOpened ? openedAnchorPosition : closedAnchorPosition;
             openOrCloseButton_Image.localScale = _isOpened ? Vector3.one : new Vector3(1, -1, 1);
 
-            if(!StaticVR_Manager.instance.activated && !MotionVR_Manager.instance.activated)
+            bool motionVRActivated = MotionVR_Manager.instance != null && MotionVR_Manager.instance.activated;
+            if(!StaticVR_Manager.instance.activated && !motionVRActivated)
             {
                 settingsPanel.gameObject.SetActive(false);
                 openOrCloseButton.gameObject.SetActive(false);
             } 
             else 
             {
-                headers[1].gameObject.SetActive(MotionVR_Manager.instance.activated);
+                headers[1].gameObject.SetActive(motionVRActivated);
             }
 
             StaticVR_Manager.instance.PopUpsActive = StaticVR_Manager.instance.activated; //si staticvr on, alors active et popup, sinon ne pas activer popup
