@@ -135,10 +135,10 @@ namespace LorreNix.PlatformPackage.UI
             Toggle_DisplayState.interactable = GlobalSettings.Instance.developerOptionsEnabled;
             Toggle_DisplayState.isOn = GlobalSettings.Instance.developerOption_PortStatesEnabled;
 
-            Toggle_RecordRawData.interactable = DataRecorder.GetSingleton ().IsRecording () || StaticVR_Manager.IsActive ();
-            Toggle_RecordSmoothData.interactable = DataRecorder.GetSingleton ().IsRecording () || StaticVR_Manager.IsActive ();
+            Toggle_RecordRawData.interactable = !DataRecorder.GetSingleton ().IsRecording () && StaticVR_Manager.IsActive ();
+            Toggle_RecordSmoothData.interactable = !DataRecorder.GetSingleton ().IsRecording () && StaticVR_Manager.IsActive ();
 
-            Toggle_RecordPlatformData.interactable = DataRecorder.GetSingleton ().IsRecording () || MotionVR_Manager.IsCurrentSystemValid () && MotionVR_Manager.instance != null && MotionVR_Manager.instance.isActive;
+            Toggle_RecordPlatformData.interactable = !DataRecorder.GetSingleton ().IsRecording () && MotionVR_Manager.IsCurrentSystemValid () && MotionVR_Manager.instance != null && MotionVR_Manager.instance.isActive;
 
             if (!StaticVR_Manager.IsActive ())
             {
