@@ -43,9 +43,11 @@ namespace LorreNix.PlatformPackage.MotionVR
                 try
                 {
                     userSettings = JsonUtility.FromJson<MotionVR_UserSettings>(File.ReadAllText(dataPath + motionVRSettingsFile));
+                    Debug.Log("<color=#FF7A00><b>[MotionVR]</b></color> Settings loaded from " + dataPath + motionVRSettingsFile);
                 }
-                catch (System.Exception)
+                catch (System.Exception e)
                 {
+                    Debug.LogError("<color=#FF7A00><b>[MotionVR]</b></color> Can't read settings from " + dataPath + motionVRSettingsFile + ": " + e.Message);
                     userSettings = null;
                 }
 
@@ -53,8 +55,6 @@ namespace LorreNix.PlatformPackage.MotionVR
                 {
                     userSettings = new MotionVR_UserSettings();
                 }
-
-                Debug.Log("<color=#FF7A00><b>[MotionVR]</b></color> Settings loaded from " + dataPath + motionVRSettingsFile);
             }
             else
             {
