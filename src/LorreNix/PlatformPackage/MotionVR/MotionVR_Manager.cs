@@ -380,12 +380,12 @@ namespace LorreNix.PlatformPackage.MotionVR
         /// <returns></returns>
         private IEnumerator _GoToRegularPosition()
         {
+            LogicalModifiers origin = isOverrided ? _overridedLogicalModifiers : _currentLogicalModifiers;
+            if (origin == null) origin = new LogicalModifiers(0, 0, 0);
+
             isOverrided = true;
             isParked = false;
             isCentered = false;
-
-            LogicalModifiers origin = isOverrided ? _overridedLogicalModifiers : _currentLogicalModifiers;
-            if (origin == null) origin = new LogicalModifiers(0, 0, 0);
 
             LogicalModifiers destination = _wantedLogicalModifiers;
             if (destination == null) destination = new LogicalModifiers(0, 0, 0);
@@ -408,14 +408,15 @@ namespace LorreNix.PlatformPackage.MotionVR
         /// </summary>
         private void OnApplicationQuit()
         {
-            if (IsCurrentSystemValid() && GetCurrentSystem().isPlatformConnected && GetCurrentSystem().isPlatformInitialized)
+            MotionVR_System system = IsCurrentSystemValid() ? GetCurrentSystem() : null;
+            if (system != null && system.isPlatformConnected && system.isPlatformInitialized)
             {
                 Application.CancelQuit();
             }
 
-            if (isActive)
+            if (isActive && system != null)
             {
-                StartCoroutine(GetCurrentSystem().StopPlatform(true));
+                StartCoroutine(system.StopPlatform(true));
             }
         }
 
