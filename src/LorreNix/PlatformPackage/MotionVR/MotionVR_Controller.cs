@@ -170,6 +170,7 @@ namespace LorreNix.PlatformPackage.MotionVR
 
         private void OnDrawGizmos()
         {
+            if (targetTransform == null) return;
             Gizmos.color = Color.cyan;
 
             float coeff = 0.5f;
