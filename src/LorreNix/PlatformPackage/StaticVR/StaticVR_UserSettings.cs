@@ -45,6 +45,7 @@ namespace LorreNix.PlatformPackage.StaticVR
                 try
                 {
                     userSettings = JsonUtility.FromJson<StaticVR_UserSettings>(File.ReadAllText(path + "/StaticVR.settings"));
+                    Debug.Log("<color=#0BA8E8><b>[StaticVR]</b></color> Settings loaded from " + path + "/StaticVR.settings");
                 }
                 catch (System.Exception e)
                 {
@@ -56,7 +57,6 @@ namespace LorreNix.PlatformPackage.StaticVR
 
                     userSettings = new StaticVR_UserSettings();
                 }
-                Debug.Log("<color=#0BA8E8><b>[StaticVR]</b></color> Settings loaded from " + path + "/StaticVR.settings");
             }
             else
             {
