@@ -76,7 +76,7 @@ public class AnalysisTest : MonoBehaviour
 
         if (aIsHold)
         {
-            if (data.Count == 0 || Vector3.Distance(Input.mousePosition, data[data.Count - 1]) > 1)
+            if (data.Count == 0 || Vector3.Distance(Input.mousePosition, Vector2.Scale(data[data.Count - 1], new Vector2(1920, 1080))) > 1)
             {
                 // Divides by a fixed 1920 by 1080, so a mouse at (960, 540) is stored as (0.5,
                 // 0.5).

@@ -71,9 +71,9 @@ namespace Tests
             Assert.Equal(new[] { "0.25", "0.5", "1", "2", "4", "8" }, Enumerable.Range(0, scale.childCount).Select(i => scale.GetChild(i).GetComponentInChildren<Text>().text));
             Assert.Equal(0.5f, ((RectTransform)scale.GetChild(2)).anchorMin.y, 2);   // 1 Hz mid-height
 
-            DrawSway(200);
-            Assert.Equal(200, AnalysisBench.data.Count);
-            Assert.Equal(200, AnalysisBench.trace.Points.Length);
+            DrawSway(200);   // the 8 steps at the sway's turns move the mouse under a pixel: no point
+            Assert.Equal(192, AnalysisBench.data.Count);
+            Assert.Equal(192, AnalysisBench.trace.Points.Length);
             Assert.Equal(0.6f, AnalysisBench.data.Max(p => p.x), 2);
 
             Key(KeyCode.Return);
@@ -84,10 +84,10 @@ namespace Tests
             Assert.Equal(0.5f, BenchEllipse.Center.x, 2);
             Assert.InRange(BenchEllipse.Rotation * Mathf.Rad2Deg, 10f, 20f);
             Assert.True(BenchEllipse.B < BenchEllipse.A / 3);
-            // Spectrum: 100 bins over 200 samples at 50 Hz, the peak at bin 4 = 1 Hz.
+            // Spectrum: 96 bins over 192 samples holding 4 sways, the peak at bin 4.
             Vector2[] spectrum = AnalysisBench.fourierMLLineRenderer.Points;
-            Assert.Equal(100, spectrum.Length);
-            Assert.Equal(4f / 99, spectrum.OrderByDescending(p => p.y).First().x, 4);
+            Assert.Equal(96, spectrum.Length);
+            Assert.Equal(4f / 95, spectrum.OrderByDescending(p => p.y).First().x, 4);
             Assert.Equal(1024, AnalysisBench.fourierMLRawImage.texture.height);
             Assert.Equal(1024, AnalysisBench.waveletML.texture.width);
             Assert.Equal(0f, AnalysisBench.progressionML.fillAmount);
@@ -107,6 +107,19 @@ namespace Tests
             Assert.Null(BenchEllipse);
             Assert.Null(AnalysisBench.polar.texture);
             Assert.Equal(1f, AnalysisBench.progressionAP.fillAmount);
+        }
+
+        [Fact]
+        public void HoldingAWithTheMouseStillRecordsOnePoint()
+        {
+            Input.mousePosition = new Vector3(960, 540, 0);
+            Input.Press(KeyCode.A);
+            Engine.Step(10, 0.02f);
+            Input.mousePosition = new Vector3(1152, 540, 0);
+            Engine.Step(10, 0.02f);
+            Input.Release(KeyCode.A);
+            Engine.Step(1, 0.02f);
+            Assert.Equal(new[] { new Vector2(0.5f, 0.5f), new Vector2(0.6f, 0.5f) }, AnalysisBench.data);
         }
 
         [Fact]
