@@ -7,6 +7,7 @@ using LorreNix.Parameters;
 using Newtonsoft.Json.Linq;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 
 public class CommunicationManagerHandler : MonoBehaviour
 {
@@ -28,6 +29,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             targetModule = this.CommunicationModules.Find(x => x.Name == selectedModule);
             if (targetModule == null) return;
         }
+        if (targetModule == null) return;
 
         if (refreshSelectedModuleName)
         {
@@ -66,6 +68,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             {
                 newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]] = new AParameter(newName,null, kv.Value.Visibility, kv.Value.ParamType, kv.Value.Suffix, kv.Value.Prefix, kv.Value.IsDirector);
             }
+            else continue;
                 
             switch (parameter.StatusType)
             {
@@ -202,7 +205,7 @@ public class CommunicationManagerHandler : MonoBehaviour
         {
             foreach (KeyValuePair<string,CommunicationParameter> module_parameters in targetModule.Parameters)
             {
-                if (module_parameters.Value.Name["French"] != parameter.Value.Name["French"])
+                if (module_parameters.Value == null || !module_parameters.Value.Name.ContainsKey("French") || module_parameters.Value.Name["French"] != parameter.Value.Name["French"])
                     continue;
                 
                 Debug.Log(parameter.Key + " " + parameter.Value.Content);
@@ -267,7 +270,7 @@ public class CommunicationManagerHandler : MonoBehaviour
                                 {
                                     try
                                     {
-                                        slider.value = (parameter.Value.Content is string ? float.Parse(parameter.Value.Content as string) : 0);
+                                        slider.value = (parameter.Value.Content is string ? float.Parse(parameter.Value.Content as string, CultureInfo.InvariantCulture) : 0);
                                     }
                                     catch { }
                                 }
@@ -288,7 +291,7 @@ public class CommunicationManagerHandler : MonoBehaviour
                                         if (!parameter.Value.Content.ToString().Contains("IndexSelected"))
                                             sliderBlockValue.SetValue(sliderInfo.DefaultValue);
                                         else
-                                            sliderBlockValue.SetValue(float.Parse((parameter.Value.Content as JObject).ToObject<DropdownInfo>().Options[(parameter.Value.Content as JObject).ToObject<DropdownInfo>().IndexSelected].Replace("°","")));
+                                            sliderBlockValue.SetValue(float.Parse((parameter.Value.Content as JObject).ToObject<DropdownInfo>().Options[(parameter.Value.Content as JObject).ToObject<DropdownInfo>().IndexSelected].Replace("°",""), CultureInfo.InvariantCulture));
 
                                         sliderBlockValue.Slider_AttachedSlider.wholeNumbers = sliderInfo.MovePlain;
                                     }
@@ -300,8 +303,8 @@ public class CommunicationManagerHandler : MonoBehaviour
                                         sliderBlockValue.Slider_AttachedSlider.minValue = sliderBlockValue.GetMinValue();
                                         sliderBlockValue.Slider_AttachedSlider.maxValue = sliderBlockValue.GetMaxValue();
                                         Debug.Log(sliderBlockValue.name + " :" + sliderBlockValue.Slider_AttachedSlider.minValue + "--/" + sliderBlockValue.Slider_AttachedSlider.maxValue);
-                                        sliderBlockValue.SetValue(parameter.Value.Content is string ? float.Parse(parameter.Value.Content as string) : 0);
-                                        Debug.Log("Value of slider block" + sliderBlockValue.name + " :" + float.Parse(parameter.Value.Content as string) + " -> " + sliderBlockValue.GetValue());
+                                        sliderBlockValue.SetValue(parameter.Value.Content is string ? float.Parse(parameter.Value.Content as string, CultureInfo.InvariantCulture) : 0);
+                                        Debug.Log("Value of slider block" + sliderBlockValue.name + " :" + float.Parse(parameter.Value.Content as string, CultureInfo.InvariantCulture) + " -> " + sliderBlockValue.GetValue());
                                     }
                                     catch { }
                                 }

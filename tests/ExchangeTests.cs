@@ -147,6 +147,49 @@ namespace Tests
             Menu();
 
             Assert.Equal(45, Scenes.ExchangeAmplitude.GetValue());
+
+            // A decimal option reads the same where the decimal separator is a comma.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Engine.Reset();
+                FreshProcess();
+                Files(true, Input.Replace("{'BeginValue':10,'EndValue':90,'DefaultValue':55,'MovePlain':true}",
+                    "{'IndexSelected':1,'Options':['30°','42.5°']}"));
+                Menu();
+                Assert.Equal(42.5f, Scenes.ExchangeAmplitude.GetValue());
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void ModuleParametersWithoutAFrenchNameOrValueAndHandlersWithoutModulesAreLeftOut()
+        {
+            Files(true, Input);
+            Menu(() =>
+            {
+                CommunicationModule module = Scenes.ExchangeMenuHandler.CommunicationModules[0];
+                module.Parameters.Add("Vide", null);
+                var note = new CommunicationParameter(new DictionaryStringString { { "English", "Note" } }, uiType: ParameterUIComponentType.TEXT);
+                note.UIComponents[1] = Scenes.ExchangePatient;
+                module.Parameters.Add("Note", note);
+            });
+            Assert.Equal("Hélène Dupré", Scenes.ExchangePatient.text);
+            Assert.Equal(1, Scenes.ExchangeMode.value);
+            Click(Scenes.ExchangeMenuStart);
+            Assert.Equal("Portes;1", (string)JObject.Parse(File.ReadAllText("Input.json", Ansi))["SelectedModule"]);
+            Assert.Equal("Hélène Dupré", (string)Parameters("Input.json")["Patient"]["Content"]);
+            Assert.Null(Parameters("Input.json")["Note"]);
+
+            // A handler without modules leaves Input.json as it came.
+            Engine.Reset();
+            FreshProcess();
+            Files(true, Input);
+            Menu(() => Scenes.ExchangeMenuHandler.CommunicationModules.Clear());
+            Click(Scenes.ExchangeMenuStart);
+            Assert.Equal("Portes;Timed;0", (string)JObject.Parse(File.ReadAllText("Input.json", Ansi))["SelectedModule"]);
+            Assert.False(Logged("NullReferenceException"));
         }
 
         [Fact]
