@@ -114,14 +114,7 @@ public class AParameter {
     }
 
     public override int GetHashCode() {
-        return Id.GetHashCode() ^
-            Name.GetHashCode() ^
-            (Content != null ? Content.GetHashCode() : 0) ^
-            Visibility.GetHashCode() ^
-            ParamType.GetHashCode() ^
-            Suffix.GetHashCode() ^
-            Prefix.GetHashCode() ^
-            IsDirector.GetHashCode();
+        return Id != null ? Id.GetHashCode() : 0;
     }
 
     #endregion

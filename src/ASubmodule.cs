@@ -75,7 +75,7 @@ public class ASubmodule {
     }
 
     public override int GetHashCode() {
-        return Id.GetHashCode() ^ Name.GetHashCode() ^ ParameterManager.GetHashCode();
+        return Id != null ? Id.GetHashCode() : 0;
     }
 
     #endregion

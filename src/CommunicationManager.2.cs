@@ -171,9 +171,6 @@ public class CommunicationParameter
 
     public override int GetHashCode()
     {
-        return Id.GetHashCode()     ^ Name.GetHashCode()        ^ StatusType.GetHashCode() ^ UIType.GetHashCode() ^ 
-                FSMStringName.GetHashCode() ^ ScriptReference.GetHashCode() ^ ImportMethodName.GetHashCode() ^ ExportMethodName.GetHashCode() ^ UIComponents.GetHashCode() ^
-                  Special.GetHashCode() ^ Visibility.GetHashCode() ^ ParamType.GetHashCode() ^ 
-                Prefix.GetHashCode() ^ Suffix.GetHashCode() ^ IsDirector.GetHashCode() ^ Order.GetHashCode();
+        return Id != null ? Id.GetHashCode() : 0;
     }
 }

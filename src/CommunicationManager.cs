@@ -409,7 +409,7 @@ public class CommunicationManager : ScriptableObject {
     /// </summary>
     /// <returns>A new Instance of a CommunicationManager class.</returns>
     public CommunicationManager Clone() {
-        return new CommunicationManager(this);
+        return CreateInstance(this);
     }
 
     #endregion

@@ -193,6 +193,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ImportedSettingsAndTheirCopiesShareHashKeys()
+        {
+            Files(true, Input.Replace("}}}}}}", "}}}},'SubmodulesManager':{'Submodules':[{'Name':'Timed'}]}}}"));
+            Menu();
+            SettingsManager imported = CommunicationManagerHandler.CommunicationManagerInstance.InputSettings.Settings;
+            SettingsManager copy = CommunicationManagerHandler.CommunicationManagerInstance.Clone().InputSettings.Settings;
+            var parameters = new HashSet<AParameter>(imported.SessionParametersManager.ParameterManager.Parameters.Values);
+            Assert.All(copy.SessionParametersManager.ParameterManager.Parameters.Values, p => Assert.Contains(p, parameters));
+            Assert.Contains(copy.SubmodulesManager.Submodules[0], new HashSet<ASubmodule>(imported.SubmodulesManager.Submodules));
+            var moduleParameters = new HashSet<CommunicationParameter>(Scenes.ExchangeMenuHandler.CommunicationModules[0].Parameters.Values);
+            Assert.Contains(Scenes.ExchangeMenuHandler.CommunicationModules[0].Parameters["Patient"], moduleParameters);
+        }
+
+        [Fact]
         public void WithoutGpLockTheFilesGoAndNothingIsImported()
         {
             Files(false, Input);
