@@ -100,9 +100,10 @@ public class HeadManager : MonoBehaviour
 
         float val = Variables.mode == Variables.Mode.Feet ? Variables.valSnapFeet : Variables.valSnap;
 
-        if (Mathf.Abs(z) <= val && Mathf.Abs(z) >= val)
+        if (Mathf.Abs(z) <= val)
         {
             z = 0;
+            digits = 0;
         }
 
         Variables.horizontalAxe = Mathf.Lerp(Variables.horizontalAxe, digits * Variables.limitHorizontal * (maxAngleFixed / Variables.maxBackAngle), Variables.coefLerp * speedPlane);

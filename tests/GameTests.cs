@@ -152,6 +152,9 @@ namespace Tests
             Assert.True(indicator.Find("Trait90").gameObject.activeSelf);
             Assert.Equal(40f / 90, indicator.Find("Amplitude").GetComponent<Image>().fillAmount, 4);
             Assert.Equal(40f / 90, indicator.Find("MaxAmplitude").GetComponent<Image>().fillAmount, 4);
+            Roll(3);   // within the 4° dead zone: the plane comes back to the centre
+            Engine.Step(1200);
+            Assert.Equal(0, Variables.horizontalAxe, 1);
 
             // Back: the tracker against its calibration; bending forward past the limit shows "stand straight".
             Variables.mode = Variables.Mode.Back;
