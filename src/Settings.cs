@@ -129,7 +129,7 @@ public class Settings : MonoBehaviour
 
         try
         {
-            return float.Parse(instance.settings[key]);
+            return float.Parse(instance.settings[key], System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception e)
         {

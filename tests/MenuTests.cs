@@ -276,11 +276,15 @@ namespace Tests
                 Assert.False(Scenes.SecondScreenCamera.gameObject.activeSelf);
                 Assert.True(Logged("Display VR mode!"));
 
-                File.WriteAllText(Path.Combine(Dir, "settings.cfg"), "enableSecondScreenDisplay=true\nno separator\nkey=a=b\n=value\n");
+                File.WriteAllText(Path.Combine(Dir, "settings.cfg"), "enableSecondScreenDisplay=true\nno separator\nkey=a=b\n=value\nscale=1.5\n");
                 Display.displays = new[] { new Display(), new Display { systemWidth = 1280, systemHeight = 1024 } };
                 Engine.Reset();
                 StartMenu();
                 Assert.True(Settings.GetBool("enableSecondScreenDisplay"));
+                var culture = System.Globalization.CultureInfo.CurrentCulture;
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");   // decimal comma
+                try { Assert.Equal(1.5f, Settings.GetFloat("scale")); }
+                finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
                 Assert.True(Logged("Can't read line : no separator"));
                 Assert.True(Logged("Can't read line : key=a=b"));
                 Assert.True(Logged("Can't read line : =value"));
