@@ -262,6 +262,9 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<ParametersManager>());
             Assert.Equal(0.5f, Scenes.MenuSpeed.Slider_AttachedSlider.value);
             Assert.Equal(0.5f, Variables.speedDoors);
+            Assert.Equal(1, Scenes.MenuMode.Dropdown_AttachedDropdown.value);
+            Assert.Equal(1, ParametersManager.GetParameter_Dropdown("Mode").value);
+            Assert.Equal(Variables.Mode.Back, Variables.mode);
         }
 
         [Fact]
