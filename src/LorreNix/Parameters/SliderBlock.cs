@@ -47,7 +47,7 @@ namespace LorreNix.Parameters
             sliderParameter.value = value;
             Slider_AttachedSlider.value = sliderParameter.wholeNumbers ? value / sliderParameter.coefficient : value;
             last_paramValue = sliderParameter.value;
-            last_sliderValue = Slider_AttachedSlider.value;
+            last_sliderValue = sliderParameter.value;
             Text_AttachedText.text = GetText();
         }
 
@@ -77,7 +77,7 @@ namespace LorreNix.Parameters
             float v = value * (sliderParameter.wholeNumbers ? sliderParameter.coefficient : 1);
             if (sliderParameter.value != v)
             {
-                last_sliderValue = sliderParameter.value;
+                last_sliderValue = v;
                 sliderParameter.value = v;
                 if (!blockEventEmission)
                 {
@@ -124,7 +124,7 @@ namespace LorreNix.Parameters
             sliderParameter.value = value;
             Slider_AttachedSlider.value = sliderParameter.wholeNumbers ? value / sliderParameter.coefficient : value;
             last_paramValue = sliderParameter.value;
-            last_sliderValue = Slider_AttachedSlider.value;
+            last_sliderValue = sliderParameter.value;
             blockEventEmission = false;
             OnValueChanged.Invoke(sliderParameter.value);
             Text_AttachedText.text = GetText();
