@@ -141,7 +141,7 @@ public class MenuUIManager : MonoBehaviour
         int? result = null;
         if (value.Length > 0)
         {
-            result = int.Parse(value);
+            result = int.TryParse(value, out int parsed) ? parsed : (int?)null;
         }
 
         if (result == null || result < 100)
