@@ -130,9 +130,9 @@ public class PatientManager_AutoStart_Menu : MonoBehaviour
             {
                 if (startButton.gameObject.activeInHierarchy)
                 {
-                    // Only active buttons are clicked; if none of the clicked buttons has a
-                    // listener that sets _startTriggered, this block runs again on every later
-                    // frame.
+                    // Only active buttons are clicked; a click on a list button marks the start as
+                    // done, so this block runs again on later frames only while no list button was
+                    // clicked and the start button's own listener has not run.
                     startButton.onClick.Invoke();
                 }
             }
@@ -144,6 +144,7 @@ public class PatientManager_AutoStart_Menu : MonoBehaviour
                     if (button.gameObject.activeInHierarchy)
                     {
                         button.onClick.Invoke();
+                        _startTriggered = true;
                     }
                 }
             }
