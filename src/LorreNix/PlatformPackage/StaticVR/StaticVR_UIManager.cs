@@ -325,7 +325,7 @@ namespace LorreNix.PlatformPackage.StaticVR
             }
 
             Vector2 platformsSize = StaticVR_Manager.GetPlatformsSize() + StaticVR_Manager.GetPlatformsGap();
-            aspectRatioFitter.aspectRatio = (float)platformsSize.x / (float)platformsSize.y;
+            aspectRatioFitter.aspectRatio = platformsSize.x / platformsSize.y;
         }
 
         private IEnumerator RefreshTexts()
