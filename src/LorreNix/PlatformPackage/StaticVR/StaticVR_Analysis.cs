@@ -142,7 +142,7 @@ namespace LorreNix.PlatformPackage.StaticVR
             }
 
             dynamic sum = Mult(list[list.Count - 1], maxE);
-            float divider = (float)maxE;
+            float divider = maxE;
             for ( int i=1; i < maxE; i++ ) {
                 sum += Mult(list[list.Count - 1 - i], maxE - i);
                 divider += maxE - i;
