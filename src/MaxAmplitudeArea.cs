@@ -19,8 +19,8 @@ public class MaxAmplitudeArea : MonoBehaviour
 
         _image.fillAmount = (Variables.maxBackAngle + Mathf.Min(Variables.lastDoorAmplitude, 0)) / maxValue;
 
-        Quaternion val = _image.transform.localRotation;
-        val.eulerAngles = new Vector3(0, 0, -(1 - _image.fillAmount) * 90);
-        _image.transform.localRotation = val;
+        Quaternion rotation = _image.transform.localRotation;
+        rotation.eulerAngles = new Vector3(0, 0, -(1 - _image.fillAmount) * 90);
+        _image.transform.localRotation = rotation;
     }
 }

@@ -18,8 +18,8 @@ public class Rotation2 : MonoBehaviour
         float amp = Variables.maxBackAngle + Mathf.Max(Variables.lastDoorAmplitude, 0);
 
         _image.fillAmount = amp / 90f;
-        Quaternion val = _image.transform.localRotation;
-        val.eulerAngles = new Vector3(0, 0, -(1 - _image.fillAmount) * 90);
-        _image.transform.localRotation = val;
+        Quaternion rotation = _image.transform.localRotation;
+        rotation.eulerAngles = new Vector3(0, 0, -(1 - _image.fillAmount) * 90);
+        _image.transform.localRotation = rotation;
     }
 }
