@@ -8,19 +8,19 @@ public class ModuleSettingsChecker : MonoBehaviour
     public GameObject[] dropdowns;
     public GameObject[] panels;
 
-    private CommunicationSettings _Settings;
+    private CommunicationSettings _settings;
 
     public void OpenSpecificPanelAndSubmodule()
     {
         if (File.Exists(Application.dataPath + "/../Input.json"))
         {
-            _Settings = CommunicationManager.ImportClass(Application.dataPath + "/../Input.json", typeof(CommunicationSettings), false) as CommunicationSettings;
+            _settings = CommunicationManager.ImportClass(Application.dataPath + "/../Input.json", typeof(CommunicationSettings), false) as CommunicationSettings;
 
-            if (_Settings != null && InterfaceMenuContainer != null)
+            if (_settings != null && InterfaceMenuContainer != null)
             {
                 foreach (Transform child in InterfaceMenuContainer.transform)
                 {
-                    string[] informations = _Settings.SelectedModule.Split(';');
+                    string[] informations = _settings.SelectedModule.Split(';');
                     if (child.name == informations[0])
                     {
                         child.gameObject.SetActive(true);
@@ -35,12 +35,12 @@ public class ModuleSettingsChecker : MonoBehaviour
                             switch (panelPos)
                             {
                                 case "0":
-                                    foreach (GameObject _panel in panels)
+                                    foreach (GameObject panel in panels)
                                     {
-                                        Transform informationPanel = _panel.transform.Find(informations[1]);
+                                        Transform informationPanel = panel.transform.Find(informations[1]);
                                         if (informationPanel != null)
                                         {
-                                            foreach (Transform p in _panel.transform)
+                                            foreach (Transform p in panel.transform)
                                             {
                                                 p.gameObject.GetComponent<Toggle>().isOn = false;
                                             }
@@ -51,9 +51,9 @@ public class ModuleSettingsChecker : MonoBehaviour
 
                                     break;
                                 case "1":
-                                    foreach (GameObject _dropdown in dropdowns)
+                                    foreach (GameObject dropdown in dropdowns)
                                     {
-                                        Dropdown drop = _dropdown.GetComponent<Dropdown>();
+                                        Dropdown drop = dropdown.GetComponent<Dropdown>();
                                         if (drop != null)
                                         {
                                             int index = drop.options.FindIndex(x => x.text == informations[1]);
@@ -66,9 +66,9 @@ public class ModuleSettingsChecker : MonoBehaviour
 
                                     break;
                                 case "2":
-                                    foreach (GameObject _dropdown in dropdowns)
+                                    foreach (GameObject dropdown in dropdowns)
                                     {
-                                        Dropdown drop = _dropdown.GetComponent<Dropdown>();
+                                        Dropdown drop = dropdown.GetComponent<Dropdown>();
                                         if (drop != null)
                                         {
                                             int index = drop.options.FindIndex(x => x.text == informations[1]);
