@@ -81,9 +81,9 @@ public class MenuUIManager : MonoBehaviour
         Variables.timer = f;
     }
 
-    public void SetTimerOption(bool f)
+    public void SetTimerOption(bool isOn)
     {
-        Variables.isTimer = f;
+        Variables.isTimer = isOn;
     }
 
     public void SetHoldingTime(float f)
@@ -101,9 +101,9 @@ public class MenuUIManager : MonoBehaviour
         Variables.offsetHeight = f;
     }
 
-    public void SetMode(int b)
+    public void SetMode(int modeIndex)
     {
-        Variables.mode = (Variables.Mode)b;
+        Variables.mode = (Variables.Mode)modeIndex;
         Utilities.ApplySettings(_gAmplitude, Variables.amplitudeSliderSettings[Variables.mode], true);
         _patientHeightBlock.SetActive(Variables.mode == Variables.Mode.Feet);
 
@@ -126,14 +126,14 @@ public class MenuUIManager : MonoBehaviour
         }
     }
 
-    public void SetToggleEnvironnement(bool f)
+    public void SetToggleEnvironnement(bool isOn)
     {
-        Variables.hasDecor = f;
+        Variables.hasDecor = isOn;
     }
 
-    public void SetSmooth(bool f)
+    public void SetSmooth(bool isOn)
     {
-        Variables.isSmooth = f;
+        Variables.isSmooth = isOn;
     }
 
     public void SetPatientHeight(string value)

@@ -198,9 +198,9 @@ public class UIManager : MonoBehaviour
         Variables.timer = f;
     }
 
-    public void SetTimerOption(bool f)
+    public void SetTimerOption(bool isOn)
     {
-        Variables.isTimer = f;
+        Variables.isTimer = isOn;
     }
 
     public void SetHoldingTime(float f)
@@ -218,13 +218,13 @@ public class UIManager : MonoBehaviour
         Variables.offsetHeight = f;
     }
 
-    public void SetToggleEnvironnement(bool f)
+    public void SetToggleEnvironnement(bool isOn)
     {
-        Variables.hasDecor = f;
+        Variables.hasDecor = isOn;
     }
 
-    public void SetSmooth(bool f)
+    public void SetSmooth(bool isOn)
     {
-        Variables.isSmooth = f;
+        Variables.isSmooth = isOn;
     }
 }
