@@ -45,7 +45,7 @@ public class WaveletLadder : Ladder {
         }
 
         for (var i = 0; i < horizontalBarCount; i++) {
-            float t = (float)i / (horizontalBarCount - 1f);
+            float t = i / (horizontalBarCount - 1f);
 
             RectTransform ladderElement_Instance =
                 Instantiate(horizontalLadderElement, ladderHorizontalContainer);
