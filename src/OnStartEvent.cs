@@ -8,10 +8,10 @@ public class OnStartEvent : MonoBehaviour
 
     private void Start()
     {
-        StartCoroutine(cor());
+        StartCoroutine(InvokeAtEndOfFrame());
     }
 
-    public IEnumerator cor()
+    public IEnumerator InvokeAtEndOfFrame()
     {
         yield return new WaitForEndOfFrame();
         onStart.Invoke();
