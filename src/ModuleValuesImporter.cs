@@ -8,7 +8,7 @@ public class ModuleValuesImporter : MonoBehaviour
     public List<CommunicationManagerHandler> CommunicationManagerHandlerList;
     private List<bool> InitNeeded;
 
-    private void _ResetInitNeededList(bool state)
+    private void ResetInitNeededList(bool state)
     {
         if (InitNeeded == null)
         {
@@ -39,7 +39,7 @@ public class ModuleValuesImporter : MonoBehaviour
                         typeof(CommunicationSettings), false) as CommunicationSettings);
             string selectedModule = settings.SelectedModule.Split(';')[0];
             
-            _ResetInitNeededList(true);
+            ResetInitNeededList(true);
             
             if (Container != null && Container.transform.Find(selectedModule) != null)
             {
