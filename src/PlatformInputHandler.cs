@@ -16,9 +16,7 @@ public static class PlatformInputHandler
 
 		// The scaling is component-wise, so a COP of ±1 becomes half the sensor area in each
 		// direction.
-		Vector2 displacement = COP / 2 * sensorArea;
-
-		return displacement;
+		return COP / 2 * sensorArea;
 	}
 
 	public static Vector2 GetFinalPosition(float patientHeight)
