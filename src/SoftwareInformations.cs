@@ -61,11 +61,11 @@ public class SoftwareInformations : MonoBehaviour
             return new string[3];
         }
 
-        var digs = softwareVersion.Split('.').ToList();
+        var versionParts = softwareVersion.Split('.').ToList();
 
-        while (digs.Count < 3)
-            digs.Add("");
+        while (versionParts.Count < 3)
+            versionParts.Add("");
 
-        return digs.GetRange(0, 3).ToArray();
+        return versionParts.GetRange(0, 3).ToArray();
     }
 }
