@@ -94,16 +94,16 @@ namespace LorreNix.PlatformPackage.MotionVR
 
         public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
         {
-            Vector3 unsignedAngle = ProjectPointOnPlane(Vector3.zero, axis, from);
-            Vector3 vProjectedDir = ProjectPointOnPlane(Vector3.zero, axis, to);
+            Vector3 fromProjectedDir = ProjectPointOnPlane(Vector3.zero, axis, from);
+            Vector3 toProjectedDir = ProjectPointOnPlane(Vector3.zero, axis, to);
 
-            Vector3 cross = Vector3.Cross(unsignedAngle, vProjectedDir);
+            Vector3 cross = Vector3.Cross(fromProjectedDir, toProjectedDir);
             if (cross == Vector3.zero)
             {
                 return 0f;
             }
 
-            float angle = Vector3.Angle(unsignedAngle, vProjectedDir);
+            float angle = Vector3.Angle(fromProjectedDir, toProjectedDir);
             if (Vector3.Angle(cross, axis) > 90)
             {
                 return -angle;
