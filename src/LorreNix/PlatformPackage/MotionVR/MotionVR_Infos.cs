@@ -133,7 +133,7 @@ namespace LorreNix.PlatformPackage.MotionVR
         }
         private int ConvertModifierToLogicalValue(float x, int min, int max)
         {
-            return Mathf.RoundToInt((float)(max - min) / 2f * (x + 1) + min);
+            return Mathf.RoundToInt((max - min) / 2f * (x + 1) + min);
         }
     }
 
