@@ -85,33 +85,33 @@ namespace LorreNix.PlatformPackage.Recorder
                     _streamWriter.WriteLine(line);
                 }
                 StoredData frequencyData = new StoredData(Vector2.zero, Vector2.zero, new LogicalModifiers(0f, 0f, 0f));
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawX).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawX).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRRawX = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRRawX = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawY).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawY).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRRawY = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRRawY = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedX).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedX).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRSmoothedX = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRSmoothedX = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedY).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedY).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRSmoothedY = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRSmoothedY = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRPitch).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRPitch).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRPitch = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRPitch = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRRoll).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRRoll).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRRoll = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRRoll = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRHeave).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRHeave).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRHeave = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRHeave = Fourier.MaximalFrequency(spectrum);
                 });
                 string frequencyLine = "Frequency;";
                 if (_recordStaticVRRawData)
