@@ -340,30 +340,30 @@ namespace LorreNix.PlatformPackage.Recorder
 
         private string[] GetFormulasLines(int dataCount)
         {
-            string[] strings = new string[] { $"Average;", $"Amplitude;", $"Length;" };
+            string[] lines = new string[] { $"Average;", $"Amplitude;", $"Length;" };
 
             if (_recordStaticVRRawData)
             {
-                strings[0] += $"{average.StaticVRRawX};{average.StaticVRRawY};";
-                strings[1] += $"{(max - min).StaticVRRawX};{(max - min).StaticVRRawY};";
-                strings[2] += $"{length.StaticVRRawX};{length.StaticVRRawY};";
+                lines[0] += $"{average.StaticVRRawX};{average.StaticVRRawY};";
+                lines[1] += $"{(max - min).StaticVRRawX};{(max - min).StaticVRRawY};";
+                lines[2] += $"{length.StaticVRRawX};{length.StaticVRRawY};";
             }
 
             if (_recordStaticVRSmoothData)
             {
-                strings[0] += $"{average.StaticVRSmoothedX};{average.StaticVRSmoothedY};";
-                strings[1] += $"{(max - min).StaticVRSmoothedX};{(max - min).StaticVRSmoothedY};";
-                strings[2] += $"{length.StaticVRSmoothedX};{length.StaticVRSmoothedY};";
+                lines[0] += $"{average.StaticVRSmoothedX};{average.StaticVRSmoothedY};";
+                lines[1] += $"{(max - min).StaticVRSmoothedX};{(max - min).StaticVRSmoothedY};";
+                lines[2] += $"{length.StaticVRSmoothedX};{length.StaticVRSmoothedY};";
             }
 
             if (_recordMotionVRData)
             {
-                strings[0] += $"{average.MotionVRPitch};{average.MotionVRRoll};{average.MotionVRHeave};";
-                strings[1] += $"{(max - min).MotionVRPitch};{(max - min).MotionVRRoll};{(max - min).MotionVRHeave};";
-                strings[2] += $"{length.MotionVRPitch};{length.MotionVRRoll};{length.MotionVRHeave};";
+                lines[0] += $"{average.MotionVRPitch};{average.MotionVRRoll};{average.MotionVRHeave};";
+                lines[1] += $"{(max - min).MotionVRPitch};{(max - min).MotionVRRoll};{(max - min).MotionVRHeave};";
+                lines[2] += $"{length.MotionVRPitch};{length.MotionVRRoll};{length.MotionVRHeave};";
             }
 
-            return strings;
+            return lines;
         }
 
         public static DataRecorder GetSingleton()
