@@ -97,9 +97,9 @@ namespace LorreNix.PlatformPackage.UI
 
                 if (motionVR_UIManagers != null)
                 {
-                    foreach (MotionVR_UIManager el in motionVR_UIManagers)
+                    foreach (MotionVR_UIManager uiManager in motionVR_UIManagers)
                     {
-                        el.SliderGlobal.value = x;
+                        uiManager.SliderGlobal.value = x;
                     }
                 }
             });

@@ -297,7 +297,7 @@ namespace LorreNix.PlatformPackage.UI
 
             if (motionVR_SubUIManagers != null)
             {
-                foreach (var ss in motionVR_SubUIManagers) ss.SliderGlobal.interactable = false;
+                foreach (var subUIManager in motionVR_SubUIManagers) subUIManager.SliderGlobal.interactable = false;
             }
 
             while (timer < duration)
@@ -324,7 +324,7 @@ namespace LorreNix.PlatformPackage.UI
             SliderBottom.interactable = true;
             if (motionVR_SubUIManagers != null)
             {
-                foreach (var ss in motionVR_SubUIManagers) ss.SliderGlobal.interactable = true;
+                foreach (var subUIManager in motionVR_SubUIManagers) subUIManager.SliderGlobal.interactable = true;
             }
 
             C_LoadAmplitudePreset = null;
@@ -354,7 +354,7 @@ namespace LorreNix.PlatformPackage.UI
                 SliderBottom.value = x;
                 if (motionVR_SubUIManagers != null)
                 {
-                    foreach (var ss in motionVR_SubUIManagers) ss.SliderGlobal.value = x;
+                    foreach (var subUIManager in motionVR_SubUIManagers) subUIManager.SliderGlobal.value = x;
                 }
             });
 
