@@ -250,7 +250,7 @@ namespace LorreNix.PlatformPackage.UI
             this.translation_info_previewTitle = this.Translation("Movement preview", "Aperçu du mouvement");
             this.translation_info_optionsTitle = this.Translation("Options", "Options");
             this.translation_info_settingsContent = this.Translation("Movement amplitude choice, global or by axis.\nThe presets guarantee a smooth transition.\n\n<i>Example:\n - Decrease left and right amplitudes to work\non an anteroposterior movement.\n - Decrease front and rear amplitudes to work\non a mediolateral movement.</i>", "Choix de l'amplitude de mouvement, globale ou par axes.\nLes préréglages assurent une transtion fluide.\n\n<i>Exemple:\n - Diminuer les amplitudes gauche et droite pour travailler\nen antéro-postérieur.\n - Diminuer les amplitudes avant et arrière pour travailler\nen médio-latéral.</i>");
-            this.translation_info_previewContent = this.Translation("Visualization of the tilt, the height and the\namplitude adjustments of the platform.", "Visualisation de l'inclinaison, de la hauteur et\ndes réglages d'amplitude de la plateforme."); ;
+            this.translation_info_previewContent = this.Translation("Visualization of the tilt, the height and the\namplitude adjustments of the platform.", "Visualisation de l'inclinaison, de la hauteur et\ndes réglages d'amplitude de la plateforme.");
             this.translation_info_optionsContent = this.Translation("Miscellaneous settings", "Réglages divers");
             this.translation_buttonPark = this.Translation("Park position", "Position basse");
             this.translation_buttonCentered = this.Translation("Centered position", "Position de repos");
