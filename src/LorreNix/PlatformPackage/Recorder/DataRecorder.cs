@@ -85,33 +85,33 @@ namespace LorreNix.PlatformPackage.Recorder
                     _streamWriter.WriteLine(line);
                 }
                 StoredData frequencyData = new StoredData(Vector2.zero, Vector2.zero, new LogicalModifiers(0f, 0f, 0f));
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawX).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawX).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRRawX = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRRawX = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawY).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRRawY).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRRawY = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRRawY = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedX).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedX).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRSmoothedX = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRSmoothedX = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedY).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.StaticVRSmoothedY).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.StaticVRSmoothedY = Fourier.MaximalFrequency(array);
+                    frequencyData.StaticVRSmoothedY = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRPitch).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRPitch).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRPitch = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRPitch = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRRoll).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRRoll).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRRoll = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRRoll = Fourier.MaximalFrequency(spectrum);
                 });
-                Fourier.StartCalculation(allData.Select(x => x.MotionVRHeave).ToList(), delegate (System.Numerics.Complex[] array)
+                Fourier.StartCalculation(allData.Select(x => x.MotionVRHeave).ToList(), delegate (System.Numerics.Complex[] spectrum)
                 {
-                    frequencyData.MotionVRHeave = Fourier.MaximalFrequency(array);
+                    frequencyData.MotionVRHeave = Fourier.MaximalFrequency(spectrum);
                 });
                 string frequencyLine = "Frequency;";
                 if (_recordStaticVRRawData)
@@ -340,30 +340,30 @@ namespace LorreNix.PlatformPackage.Recorder
 
         private string[] GetFormulasLines(int dataCount)
         {
-            string[] strings = new string[] { $"Average;", $"Amplitude;", $"Length;" };
+            string[] lines = new string[] { $"Average;", $"Amplitude;", $"Length;" };
 
             if (_recordStaticVRRawData)
             {
-                strings[0] += $"{average.StaticVRRawX};{average.StaticVRRawY};";
-                strings[1] += $"{(max - min).StaticVRRawX};{(max - min).StaticVRRawY};";
-                strings[2] += $"{length.StaticVRRawX};{length.StaticVRRawY};";
+                lines[0] += $"{average.StaticVRRawX};{average.StaticVRRawY};";
+                lines[1] += $"{(max - min).StaticVRRawX};{(max - min).StaticVRRawY};";
+                lines[2] += $"{length.StaticVRRawX};{length.StaticVRRawY};";
             }
 
             if (_recordStaticVRSmoothData)
             {
-                strings[0] += $"{average.StaticVRSmoothedX};{average.StaticVRSmoothedY};";
-                strings[1] += $"{(max - min).StaticVRSmoothedX};{(max - min).StaticVRSmoothedY};";
-                strings[2] += $"{length.StaticVRSmoothedX};{length.StaticVRSmoothedY};";
+                lines[0] += $"{average.StaticVRSmoothedX};{average.StaticVRSmoothedY};";
+                lines[1] += $"{(max - min).StaticVRSmoothedX};{(max - min).StaticVRSmoothedY};";
+                lines[2] += $"{length.StaticVRSmoothedX};{length.StaticVRSmoothedY};";
             }
 
             if (_recordMotionVRData)
             {
-                strings[0] += $"{average.MotionVRPitch};{average.MotionVRRoll};{average.MotionVRHeave};";
-                strings[1] += $"{(max - min).MotionVRPitch};{(max - min).MotionVRRoll};{(max - min).MotionVRHeave};";
-                strings[2] += $"{length.MotionVRPitch};{length.MotionVRRoll};{length.MotionVRHeave};";
+                lines[0] += $"{average.MotionVRPitch};{average.MotionVRRoll};{average.MotionVRHeave};";
+                lines[1] += $"{(max - min).MotionVRPitch};{(max - min).MotionVRRoll};{(max - min).MotionVRHeave};";
+                lines[2] += $"{length.MotionVRPitch};{length.MotionVRRoll};{length.MotionVRHeave};";
             }
 
-            return strings;
+            return lines;
         }
 
         public static DataRecorder GetSingleton()
