@@ -9,8 +9,7 @@ public static class Extensions
 {
     public static IList<T> Clone<T>(this IList<T> listToClone) where T: ICloneable
     {
-        IList<T> result = listToClone.Select(item => (T)item.Clone()).ToList();
-        return result;
+        return listToClone.Select(item => (T)item.Clone()).ToList();
     }
     
     public static IList<T> Clone<T>(this IList<ASubmodule> listToClone) where T: ASubmodule
@@ -25,16 +24,13 @@ public static class Extensions
 
     public static List<MethodInfo> GetMethods(this MonoBehaviour mb, Type returnType, Type[] paramTypes, BindingFlags flags) 
     {
-        var listParams = mb.GetType()
+        return mb.GetType()
             .GetMethods(flags)
             .Where(m => m.ReturnType == returnType) // filter by return type
             .Select(m => new { m, Params = m.GetParameters() }) // fetch params
             .Where(x => paramTypes != null ? (x.Params.Length == paramTypes.Length && x.Params.Select(p => p.ParameterType).ToArray().IsEqualTo(paramTypes)) : x.Params.Length == 0) // filter by param types
             .Select(x => x.m) // select method 
             .ToList();
-
-        return listParams;
-
     }
     
     public static List<MethodInfo> GetMethods(this GameObject go, Type returnType, Type[] paramTypes, BindingFlags flags) 
