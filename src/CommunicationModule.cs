@@ -81,7 +81,7 @@ public class CommunicationParameter
         this.Order = 100;
 
         //Initialize all components list
-        int max = ((int[])Enum.GetValues(typeof(ParameterUIComponentType))).Cast<int>().Max();
+        int max = Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max();
         for (int i = 0; i <= max; i++)
             UIComponents.Add(null);
     }
@@ -109,7 +109,7 @@ public class CommunicationParameter
         this.Order = order;
 
         //Initialize all components list
-        int max = ((int[])Enum.GetValues(typeof(ParameterUIComponentType))).Cast<int>().Max();
+        int max = Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max();
         for (int i = UIComponents.Count; i <= max; i++)
             UIComponents.Add(null);
     }
@@ -137,7 +137,7 @@ public class CommunicationParameter
         this.Order = other.Order;
 
         //Initialize all components list
-        int max = ((int[])Enum.GetValues(typeof(ParameterUIComponentType))).Cast<int>().Max();
+        int max = Enum.GetValues(typeof(ParameterUIComponentType)).Cast<int>().Max();
         for (int i = UIComponents.Count; i <= max; i++)
             UIComponents.Add(null);
     }
