@@ -52,7 +52,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             settings.SelectedModule = (selectedModule != null ? selectedModule.Clone() as string : "") + index_pose;
         }
         settings.Settings.SessionParametersManager.ParameterManager.Parameters.Clear();
-        SessionParametersManager newParametersManager = settings.Settings.SessionParametersManager;
+        SessionParametersManager sessionParametersManager = settings.Settings.SessionParametersManager;
         foreach(KeyValuePair<string, CommunicationParameter> kv in targetModule.Parameters)
         {
             CommunicationParameter parameter = kv.Value;
@@ -66,7 +66,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             //Add all values from names/lang in the manager
             if (parameter.Name.ContainsKey("French"))
             {
-                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]] = new AParameter(newName,null, kv.Value.Visibility, kv.Value.ParamType, kv.Value.Suffix, kv.Value.Prefix, kv.Value.IsDirector);
+                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]] = new AParameter(newName,null, kv.Value.Visibility, kv.Value.ParamType, kv.Value.Suffix, kv.Value.Prefix, kv.Value.IsDirector);
             }
             else continue;
                 
@@ -79,62 +79,62 @@ public class CommunicationManagerHandler : MonoBehaviour
                     {
                         case ParameterUIComponentType.INPUTFIELD:
                             InputField inputField = parameter.UIComponents[0] as InputField;
-                            if (inputField != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                            if (inputField != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
                             {
                                 if (inputField.text == "" && kv.Value.Name["French"] == "Note de confort")
-                                    newParametersManager.ParameterManager.Parameters.Remove("Note de confort");
+                                    sessionParametersManager.ParameterManager.Parameters.Remove("Note de confort");
                                 else
-                                    newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = inputField.text;
+                                    sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = inputField.text;
                             }
                             break;
 
                         case ParameterUIComponentType.TEXT:
                             Text text = parameter.UIComponents[1] as Text;
-                            if (text != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = text.text;
+                            if (text != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = text.text;
                             break;
 
                         case ParameterUIComponentType.DROPDOWN:
                             Dropdown dropdown = parameter.UIComponents[2] as Dropdown;
-                            if (dropdown != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                            if (dropdown != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
                             {
                                 List<string> dropdownOptions = new List<string>();
                                 for(int i = 0; i < dropdown.options.Count; ++i)
                                 {
                                     dropdownOptions.Add(dropdown.options[i].text);
                                 }
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new DropdownInfo(dropdown.value, dropdownOptions);
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new DropdownInfo(dropdown.value, dropdownOptions);
                             }
                             break;
                         
                         case ParameterUIComponentType.TOGGLE:
                             Toggle toggle = parameter.UIComponents[3] as Toggle;
-                            if (toggle != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = toggle.isOn;
+                            if (toggle != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = toggle.isOn;
                             break;
 
                         case ParameterUIComponentType.SWITCH:
                             Switch paramSwitch = parameter.UIComponents[4] as Switch;
-                            if (paramSwitch != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = paramSwitch.isOn;
+                            if (paramSwitch != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = paramSwitch.isOn;
                             break;
 
                         case ParameterUIComponentType.SLIDER:
                             Slider slider = parameter.UIComponents[5] as Slider;
-                            if (slider != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(slider.minValue, slider.maxValue, slider.value, slider.wholeNumbers);
+                            if (slider != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(slider.minValue, slider.maxValue, slider.value, slider.wholeNumbers);
                             break;
 
                         case ParameterUIComponentType.SLIDERBLOCK_Value:
                             SliderBlock sliderBlockValue = parameter.Special;
-                            if (sliderBlockValue != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(sliderBlockValue.GetMinValue(), sliderBlockValue.GetMaxValue(), sliderBlockValue.GetValue(), sliderBlockValue.Slider_AttachedSlider.wholeNumbers);
+                            if (sliderBlockValue != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(sliderBlockValue.GetMinValue(), sliderBlockValue.GetMaxValue(), sliderBlockValue.GetValue(), sliderBlockValue.Slider_AttachedSlider.wholeNumbers);
                             break;
 
                         case ParameterUIComponentType.SLIDERBLOCK_Percentage:
                             SliderBlock sliderBlockPct = parameter.Special;
-                            if (sliderBlockPct != null && newParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
-                                newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(sliderBlockPct.GetMinPercentageValue(), sliderBlockPct.GetMaxPercentageValue(), sliderBlockPct.GetPercentage(), sliderBlockPct.Slider_AttachedSlider.wholeNumbers);
+                            if (sliderBlockPct != null && sessionParametersManager.ParameterManager.Parameters.ContainsKey(kv.Value.Name["French"]))
+                                sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = new SliderInfo(sliderBlockPct.GetMinPercentageValue(), sliderBlockPct.GetMaxPercentageValue(), sliderBlockPct.GetPercentage(), sliderBlockPct.Slider_AttachedSlider.wholeNumbers);
                             else
                                 Debug.LogError("Can't create "+kv.Value.Name["French"] + " : null = " + (sliderBlockPct == null));
                             break;
@@ -151,7 +151,7 @@ public class CommunicationManagerHandler : MonoBehaviour
                         if (exportMethod != null)
                         {
                             object returnValue = exportMethod.Invoke(parameter.ScriptReference, new object[] { });
-                            newParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = returnValue;
+                            sessionParametersManager.ParameterManager.Parameters[kv.Value.Name["French"]].Content = returnValue;
                         }
                     }
                     break;
