@@ -73,9 +73,7 @@ public class CommunicationManagerHandler : MonoBehaviour
             switch (parameter.StatusType)
             {
                 case ParameterStatusType.UI_COMPONENT:
-                    ParameterUIComponentType componentType = parameter.UIType;
-
-                    switch (componentType)
+                    switch (parameter.UIType)
                     {
                         case ParameterUIComponentType.INPUTFIELD:
                             InputField inputField = parameter.UIComponents[0] as InputField;
@@ -216,9 +214,7 @@ public class CommunicationManagerHandler : MonoBehaviour
                 switch (cp.StatusType)
                 {
                     case ParameterStatusType.UI_COMPONENT:
-                        ParameterUIComponentType componentType = cp.UIType;
-
-                        switch (componentType)
+                        switch (cp.UIType)
                         {
                             case ParameterUIComponentType.INPUTFIELD:
                                 InputField inputField = cp.UIComponents[0] as InputField;
