@@ -56,7 +56,7 @@ public class HeadManager : MonoBehaviour
                     Variables.eulerRealTracker = Vector3.zero;
                     break;
                 }
-                var min = Mathf.Clamp01(Mathf.InverseLerp(0f, 10f, leftWeight + rightWeight));
+                var weightRatio = Mathf.Clamp01(Mathf.InverseLerp(0f, 10f, leftWeight + rightWeight));
 
                 var value = PlatformInputHandler.GetLeanAngles(Variables.patientHeight).x;
 
@@ -71,7 +71,7 @@ public class HeadManager : MonoBehaviour
                 Variables.eulerRealTracker = new Vector3(
                     0,
                     0,
-                    value * min
+                    value * weightRatio
                     );
                 break;
             default:
@@ -89,7 +89,7 @@ public class HeadManager : MonoBehaviour
         Variables.angleTracker = z;
 
         float maxAngleFixed = Variables.maxBackAngle + Mathf.Abs(Variables.lastDoorAmplitude);
-        float digits = Mathf.Clamp(z / maxAngleFixed, -1, 1);
+        float tiltRatio = Mathf.Clamp(z / maxAngleFixed, -1, 1);
 
         float speedPlane = Variables.speedPlane;
 
@@ -98,15 +98,15 @@ public class HeadManager : MonoBehaviour
             speedPlane *= 2.5f;
         }
 
-        float val = Variables.mode == Variables.Mode.Feet ? Variables.valSnapFeet : Variables.valSnap;
+        float snapAngle = Variables.mode == Variables.Mode.Feet ? Variables.valSnapFeet : Variables.valSnap;
 
-        if (Mathf.Abs(z) <= val)
+        if (Mathf.Abs(z) <= snapAngle)
         {
             z = 0;
-            digits = 0;
+            tiltRatio = 0;
         }
 
-        Variables.horizontalAxe = Mathf.Lerp(Variables.horizontalAxe, digits * Variables.limitHorizontal * (maxAngleFixed / Variables.maxBackAngle), Variables.coefLerp * speedPlane);
+        Variables.horizontalAxe = Mathf.Lerp(Variables.horizontalAxe, tiltRatio * Variables.limitHorizontal * (maxAngleFixed / Variables.maxBackAngle), Variables.coefLerp * speedPlane);
 
     }
 }
