@@ -59,18 +59,18 @@ public class AngleIndicator : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Quaternion val = _image.transform.localRotation;
+        Quaternion rotation = _image.transform.localRotation;
 
         if (Variables.mode == Variables.Mode.Feet)
         {
             float clamp = Mathf.Clamp(Variables.angleTracker / 8, -1, 1);
-            val.eulerAngles = new Vector3(0, 0, clamp * 90);
+            rotation.eulerAngles = new Vector3(0, 0, clamp * 90);
         }
         else
         {
-            val.eulerAngles = new Vector3(0, 0, Variables.angleTracker);
+            rotation.eulerAngles = new Vector3(0, 0, Variables.angleTracker);
         }
 
-        _image.transform.localRotation = val;
+        _image.transform.localRotation = rotation;
     }
 }
