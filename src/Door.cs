@@ -30,8 +30,8 @@ public class Door : MonoBehaviour
     {
         float offsetLateral = 0;
 
-        float f = (Variables.lastDoorAmplitude + Variables.maxBackAngle) / Variables.maxBackAngle;    //f 
-        float offsetLateralMax = Mathf.Max(Variables.doorMaxPosition * Variables.lengthDoorSpawner / 2 * (_isTheLastDoor ? f : 1), 0); //offsetlateral max if it's not the last doors to give space to the LastDoorEffect Script
+        float lastDoorFactor = (Variables.lastDoorAmplitude + Variables.maxBackAngle) / Variables.maxBackAngle;
+        float offsetLateralMax = Mathf.Max(Variables.doorMaxPosition * Variables.lengthDoorSpawner / 2 * (_isTheLastDoor ? lastDoorFactor : 1), 0); //offsetlateral max if it's not the last doors to give space to the LastDoorEffect Script
 
         if (_position == Variables.Lane.LEFT)
         {
