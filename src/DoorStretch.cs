@@ -3,7 +3,7 @@ using UnityEngine;
 public class DoorStretch : MonoBehaviour
 {
     private Vector3 _originalScalingPlat = new Vector3(0, 0, 0);    //Original scale of the platform
-    private Vector3 _originalPositionCollider = new Vector3(0, 0, 0);   //Original size of the collider
+    private Vector3 _originalColliderSize = new Vector3(0, 0, 0);   //Original size of the collider
 
     [SerializeField] private GameObject _platform;  //Reference to platform
 
@@ -38,7 +38,7 @@ public class DoorStretch : MonoBehaviour
     void Awake()
     {
         _originalScalingPlat = _platform.transform.localScale;  
-        _originalPositionCollider = _collider.size;
+        _originalColliderSize = _collider.size;
         _originalPositionP1 = _poleOne.transform.localPosition;
         _originalPositionP2 = _poleTwo.transform.localPosition;
         _originalPositionC1 = _cornerLeft.transform.localPosition;
@@ -60,6 +60,6 @@ public class DoorStretch : MonoBehaviour
         _platform.transform.localScale = new Vector3(_originalScalingPlat.x, 
             _originalScalingPlat.y * (1 + spacing/1.9f),
             _originalScalingPlat.z);
-        _collider.size = _originalPositionCollider + new Vector3(spacing*1.1f, 0f, 0f);
+        _collider.size = _originalColliderSize + new Vector3(spacing*1.1f, 0f, 0f);
     }
 }
