@@ -75,12 +75,12 @@ namespace LorreNix.MathFunctions
 
         public static Vector2 Rotate(Vector2 v, float rad)
         {
-            var cos = Mathf.Sin(rad);
-            var sin = Mathf.Cos(rad);
+            var sin = Mathf.Sin(rad);
+            var cos = Mathf.Cos(rad);
             var tx = v.x;
             var ty = v.y;
-            v.x = (sin * tx) - (cos * ty);
-            v.y = (cos * tx) + (sin * ty);
+            v.x = (cos * tx) - (sin * ty);
+            v.y = (sin * tx) + (cos * ty);
             return v;
         }
 
