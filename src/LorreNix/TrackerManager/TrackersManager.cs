@@ -107,9 +107,9 @@ namespace LorreNix.TrackerManager
             UpdateUsedTrackerList(_detectedTrackers);
 
             OverrideByTracker.sceneElements.RemoveAll(x => x == null);
-            foreach (OverrideByTracker obj in OverrideByTracker.sceneElements)
+            foreach (OverrideByTracker sceneElement in OverrideByTracker.sceneElements)
             {
-                obj.UpdateFromTrackerManager();
+                sceneElement.UpdateFromTrackerManager();
             }
         }
 
@@ -134,7 +134,7 @@ namespace LorreNix.TrackerManager
 
         Dictionary<string, int> GetTrackersIndexes(List<string> names = null)
         {
-            Dictionary<string, int> l = new Dictionary<string, int>();
+            Dictionary<string, int> trackersIndexes = new Dictionary<string, int>();
             if (names == null || names.Count == 0)
             {
                 names = GetSteamVRDevicesName();
@@ -143,10 +143,10 @@ namespace LorreNix.TrackerManager
             {
                 if (names[i].Contains("tracker") && names[i] != "generic_tracker" && IsDeviceConnected((uint)i))
                 {
-                    l.Add(GetSteamVRDeviceID((uint)i), i);
+                    trackersIndexes.Add(GetSteamVRDeviceID((uint)i), i);
                 }
             }
-            return l;
+            return trackersIndexes;
         }
 
         string GetSteamVRDeviceID(uint index)
@@ -196,12 +196,12 @@ namespace LorreNix.TrackerManager
 
         void NewTrackerDetected(string trackerID, int trackerIndex)
         {
-            var tmp = Instantiate(template_TrackerGameObject, parentOfGenereated_TrackerGameObject);
-            tmp.name = "Tracker_" + trackerID;
-            var trackerObj = tmp.GetComponent<SteamVR_TrackedObject>() ?? tmp.AddComponent<SteamVR_TrackedObject>();
+            var trackerGameObject = Instantiate(template_TrackerGameObject, parentOfGenereated_TrackerGameObject);
+            trackerGameObject.name = "Tracker_" + trackerID;
+            var trackerObj = trackerGameObject.GetComponent<SteamVR_TrackedObject>() ?? trackerGameObject.AddComponent<SteamVR_TrackedObject>();
             trackerObj.SetDeviceIndex(trackerIndex);
 
-            _detectedTrackers.Add(new Tracker(trackerID, trackerIndex, tmp.transform));
+            _detectedTrackers.Add(new Tracker(trackerID, trackerIndex, trackerGameObject.transform));
         }
 
 
@@ -218,8 +218,8 @@ namespace LorreNix.TrackerManager
             UpdateTrackerList(_trackersList);
             //Update Devices and find tracker
 
-            var test = UpdateUsedTrackerList(_detectedTrackers);
-            Debug.Log("<b><color=#35C2FF>[TrackersManager]</color></b> Trackers manager initilised : " + test);
+            var allTrackersAssigned = UpdateUsedTrackerList(_detectedTrackers);
+            Debug.Log("<b><color=#35C2FF>[TrackersManager]</color></b> Trackers manager initilised : " + allTrackersAssigned);
         }
         public bool AreAllTrackersConnected(string[] parameters = null)
         {
@@ -252,10 +252,10 @@ namespace LorreNix.TrackerManager
         }
         public Transform GetTrackerTransform(int index, string[] parameters = null)
         {
-            Tracker tmp = GetTracker(index);
-            if (tmp != null)
+            Tracker tracker = GetTracker(index);
+            if (tracker != null)
             {
-                return tmp.transform;
+                return tracker.transform;
             }
             return null;
         }
