@@ -152,14 +152,14 @@ namespace LorreNix.TrackerManager
         string GetSteamVRDeviceID(uint index)
         {
             ETrackedPropertyError error = ETrackedPropertyError.TrackedProp_Success;
-            System.Text.StringBuilder str_trackerNameSuffix = new System.Text.StringBuilder(32768);
+            System.Text.StringBuilder str_serialNumber = new System.Text.StringBuilder(32768);
             OpenVR.System.GetStringTrackedDeviceProperty(
                 index,
                 ETrackedDeviceProperty.Prop_SerialNumber_String,
-                str_trackerNameSuffix,
+                str_serialNumber,
                 32768,
                 ref error);
-            return str_trackerNameSuffix.ToString();
+            return str_serialNumber.ToString();
         }
 
         bool IsDeviceConnected(uint index)
