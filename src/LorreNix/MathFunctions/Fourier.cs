@@ -163,14 +163,14 @@ namespace LorreNix.MathFunctions
             return index * samplingFrequency / dataCount;
         }
 
-        public static float MaximalFrequency(Complex[] array)
+        public static float MaximalFrequency(Complex[] spectrum)
         {
             int frequencyIndex = 1;
-            for (int i = 2; i < array.Length; i++)
+            for (int i = 2; i < spectrum.Length; i++)
             {
-                frequencyIndex = array[i].Magnitude > array[frequencyIndex].Magnitude ? i : frequencyIndex;
+                frequencyIndex = spectrum[i].Magnitude > spectrum[frequencyIndex].Magnitude ? i : frequencyIndex;
             }
-            return FourierIndexToFrequency(frequencyIndex, array.Length * 2, 1 / Time.fixedDeltaTime);
+            return FourierIndexToFrequency(frequencyIndex, spectrum.Length * 2, 1 / Time.fixedDeltaTime);
         }
     }
 }
