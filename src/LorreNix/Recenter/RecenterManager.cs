@@ -66,7 +66,7 @@ namespace LorreNix.Recenter
             }
 
             Vector3 direction = new Vector3(_direction.x, 0, _direction.y);
-            float angle = Vector3.SignedAngle(_cameraRig.forward, new Vector3(transform.forward.x, 0, transform.forward.z), new Vector3(0, 1, 0));
+            float angle = Vector3.SignedAngle(_cameraRig.forward, new Vector3(transform.forward.x, 0, transform.forward.z), Vector3.up);
             _cameraRig.forward = Quaternion.Euler(0, -angle, 0) * direction;
 
             Vector3 difference = _cameraRig.position - transform.position;
