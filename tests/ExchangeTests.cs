@@ -106,6 +106,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AnOptionChosenThroughTheModuleDropdownIsKeptAndSent()
+        {
+            Files(true, Input.Replace("Portes;Timed;0", "Portes;Back;1")
+                .Replace("'Mode':{'Name':{'French':'Mode'},'Content':{'IndexSelected':1,'Options':['Head','Back','Feet']}},", ""));
+            Menu();
+            Engine.Step(2);
+            Assert.Equal(1, Scenes.ExchangeMode.value);
+            Assert.Equal(Variables.Mode.Back, Variables.mode);
+
+            Click(Scenes.ExchangeMenuStart);
+            Assert.Equal("Portes;1", (string)JObject.Parse(File.ReadAllText("Input.json", Ansi))["SelectedModule"]);
+            Assert.Equal(1, (int)Parameters("Input.json")["Mode"]["Content"]["IndexSelected"]);
+        }
+
+        [Fact]
         public void StartWritesInputAndQuitWritesTheResultsToOutput()
         {
             Files(true, Input);

@@ -32,6 +32,7 @@ namespace LorreNix.Parameters
                 dropdownParameter = ParametersManager.GetParameter(parameterName).GetDropdown();
                 Dropdown_AttachedDropdown.ClearOptions();
                 Dropdown_AttachedDropdown.AddOptions(dropdownParameter.GetDropdownOptions(LocalizationManager.CurrentLanguage).ToList());
+                Dropdown_AttachedDropdown.value = dropdownParameter.value;
             }
         }
 
@@ -45,8 +46,8 @@ namespace LorreNix.Parameters
             // Si A : dropdownIndex a changé avec l'utilisateur => on enregistre la valeur du dropdownIndex dans dropdownParameter.value 
             // Si B : paramIndex a changé dans le code => on met à jour le dropdownIndex
 
-            // Au premier update, la valeur enregistrée dans le gestionnaire de paramètres l'emporte sur celle du dropdown
-            if (last_dropdownValue == -1 ? !controlledByParameterManager : last_dropdownValue != Dropdown_AttachedDropdown.value)
+            // Au premier update, la valeur du dropdown l'emporte : celle du gestionnaire de paramètres, mise au Start, ou celle choisie depuis
+            if (last_dropdownValue == -1 || last_dropdownValue != Dropdown_AttachedDropdown.value)
             {
                 last_dropdownValue = Dropdown_AttachedDropdown.value;
                 last_paramValue = Dropdown_AttachedDropdown.value;
